@@ -1,0 +1,11 @@
+namespace cadex
+{
+    class LicenseKey
+    {
+        public static string Value()
+        {
+            return
+            "YOUR_CADEX_LICENSE_KEY";
+        }
+    }
+}
