@@ -103,9 +103,9 @@ public partial class W_MainWindow : Window
         DoubleView = DoubleSide.myViewer.View;
         // Tags each viewer's milling data with its side, so data from one viewer can be told apart
         // from the others.
-        LeftView.myMillingData.Side = C_MillingData.TypeOfSide.Left;
-        RightView.myMillingData.Side = C_MillingData.TypeOfSide.Right;
-        DoubleView.myMillingData.Side = C_MillingData.TypeOfSide.Double;
+        LeftView.myMillingData.Side = Project.C_MillingData.TypeOfSide.Left;
+        RightView.myMillingData.Side = Project.C_MillingData.TypeOfSide.Right;
+        DoubleView.myMillingData.Side = Project.C_MillingData.TypeOfSide.Double;
 
         // Setting of Settings Menu
         if (!C_AppSettings.Current.ShowClampSettings) M_Settings.Items.Remove(B_Clamps);

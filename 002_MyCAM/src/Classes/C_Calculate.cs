@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace MyCAM.Classes
 {
-    public class C_Calculate
+    public static class C_Calculate
     {
         //--------------------------------------Functions--------------------------------------
         public static List<double> GetCathetos(double Ang, double H)
@@ -50,7 +50,7 @@ namespace MyCAM.Classes
             return Math.Round(Degrees * Math.PI / 180, 6);
         }
 
-        public static bool InRange(double V1, double V2, double Tolerance = 0.001)
+        public static bool InRange(this double V1, double V2, double Tolerance = 0.001)
         {
             // Both bounds are exclusive: a value exactly Tolerance away counts as out of range.
             if (V1 > V2 - Tolerance && V1 < V2 + Tolerance)

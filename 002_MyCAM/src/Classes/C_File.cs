@@ -135,7 +135,7 @@ namespace MyCAM.Classes
                             // XML name and must differ from the fixed attributes above, because
                             // setting the same name twice keeps only the last value. On load,
                             // every attribute that is not a fixed one is read back as a parameter.
-                            foreach (MyCAM.Parameter Para in Pref.ListOfParameters)
+                            foreach (MyCAM.Classes.Parameter Para in Pref.ListOfParameters)
                                 PrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                             // A group saves its children as SubPreform elements. Other types save
@@ -145,7 +145,7 @@ namespace MyCAM.Classes
                                 if (Pref.YRef != null)
                                 {
                                     System.Xml.XmlElement YRef = MyDoc.CreateElement("YRef");
-                                    foreach (MyCAM.Parameter Para in Pref.YRef.ListOfSaveParameters)
+                                    foreach (MyCAM.Classes.Parameter Para in Pref.YRef.ListOfSaveParameters)
                                         YRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                     PrefE.AppendChild(YRef);
@@ -153,7 +153,7 @@ namespace MyCAM.Classes
                                 if (Pref.ZRef != null)
                                 {
                                     System.Xml.XmlElement ZRef = MyDoc.CreateElement("ZRef");
-                                    foreach (MyCAM.Parameter Para in Pref.ZRef.ListOfSaveParameters)
+                                    foreach (MyCAM.Classes.Parameter Para in Pref.ZRef.ListOfSaveParameters)
                                         ZRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                     PrefE.AppendChild(ZRef);
@@ -199,7 +199,7 @@ namespace MyCAM.Classes
                                     if (SubPref.Type == Draw.Preforms.C_Preform.TypeOfPreform.Imported)
                                         SubPrefE.SetAttribute("OriginPoint", SubPref.OriginPoint.ToString());
 
-                                    foreach (MyCAM.Parameter Para in SubPref.ListOfParameters)
+                                    foreach (MyCAM.Classes.Parameter Para in SubPref.ListOfParameters)
                                         SubPrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                                     if (SubPref.myTool != null)
@@ -323,7 +323,7 @@ namespace MyCAM.Classes
                         if (Pref.Type == Draw.Preforms.C_Preform.TypeOfPreform.Imported)
                             PrefE.SetAttribute("OriginPoint", Pref.myDrawing.Point.ToString());
 
-                        foreach (MyCAM.Parameter Para in Pref.ListOfParameters)
+                        foreach (MyCAM.Classes.Parameter Para in Pref.ListOfParameters)
                             PrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                         if (Pref.Type != Draw.Preforms.C_Preform.TypeOfPreform.Group)
@@ -331,7 +331,7 @@ namespace MyCAM.Classes
                             if (Pref.YRef != null)
                             {
                                 System.Xml.XmlElement YRef = MyDoc.CreateElement("YRef");
-                                foreach (MyCAM.Parameter Para in Pref.YRef.ListOfSaveParameters)
+                                foreach (MyCAM.Classes.Parameter Para in Pref.YRef.ListOfSaveParameters)
                                     YRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 PrefE.AppendChild(YRef);
@@ -339,7 +339,7 @@ namespace MyCAM.Classes
                             if (Pref.ZRef != null)
                             {
                                 System.Xml.XmlElement ZRef = MyDoc.CreateElement("ZRef");
-                                foreach (MyCAM.Parameter Para in Pref.ZRef.ListOfSaveParameters)
+                                foreach (MyCAM.Classes.Parameter Para in Pref.ZRef.ListOfSaveParameters)
                                     ZRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 PrefE.AppendChild(ZRef);
@@ -387,7 +387,7 @@ namespace MyCAM.Classes
                                 if (SubPref.Type == Draw.Preforms.C_Preform.TypeOfPreform.Imported)
                                     SubPrefE.SetAttribute("OriginPoint", SubPref.myDrawing.Point.ToString());
 
-                                foreach (MyCAM.Parameter Para in SubPref.ListOfParameters)
+                                foreach (MyCAM.Classes.Parameter Para in SubPref.ListOfParameters)
                                     SubPrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 if (SubPref.myTool != null)
@@ -475,7 +475,7 @@ namespace MyCAM.Classes
                         if (Pref.Type == Draw.Preforms.C_Preform.TypeOfPreform.Imported)
                             PrefE.SetAttribute("OriginPoint", Pref.myDrawing.Point.ToString());
 
-                        foreach (MyCAM.Parameter Para in Pref.ListOfParameters)
+                        foreach (MyCAM.Classes.Parameter Para in Pref.ListOfParameters)
                             PrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                         if (Pref.Type != Draw.Preforms.C_Preform.TypeOfPreform.Group)
@@ -483,7 +483,7 @@ namespace MyCAM.Classes
                             if (Pref.YRef != null)
                             {
                                 System.Xml.XmlElement YRef = MyDoc.CreateElement("YRef");
-                                foreach (MyCAM.Parameter Para in Pref.YRef.ListOfSaveParameters)
+                                foreach (MyCAM.Classes.Parameter Para in Pref.YRef.ListOfSaveParameters)
                                     YRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 PrefE.AppendChild(YRef);
@@ -491,7 +491,7 @@ namespace MyCAM.Classes
                             if (Pref.ZRef != null)
                             {
                                 System.Xml.XmlElement ZRef = MyDoc.CreateElement("ZRef");
-                                foreach (MyCAM.Parameter Para in Pref.ZRef.ListOfSaveParameters)
+                                foreach (MyCAM.Classes.Parameter Para in Pref.ZRef.ListOfSaveParameters)
                                     ZRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 PrefE.AppendChild(ZRef);
@@ -537,7 +537,7 @@ namespace MyCAM.Classes
                                 if (SubPref.Type == Draw.Preforms.C_Preform.TypeOfPreform.Imported)
                                     SubPrefE.SetAttribute("OriginPoint", SubPref.myDrawing.Point.ToString());
 
-                                foreach (MyCAM.Parameter Para in SubPref.ListOfParameters)
+                                foreach (MyCAM.Classes.Parameter Para in SubPref.ListOfParameters)
                                     SubPrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 if (SubPref.myTool != null)
@@ -647,7 +647,7 @@ namespace MyCAM.Classes
                         if (Pref.Type == Draw.Preforms.C_Preform.TypeOfPreform.Imported)
                             PrefE.SetAttribute("OriginPoint", Pref.myDrawing.Point.ToString());
 
-                        foreach (MyCAM.Parameter Para in Pref.ListOfParameters)
+                        foreach (MyCAM.Classes.Parameter Para in Pref.ListOfParameters)
                             PrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                         if (Pref.Type != Draw.Preforms.C_Preform.TypeOfPreform.Group)
@@ -655,7 +655,7 @@ namespace MyCAM.Classes
                             if (Pref.YRef != null)
                             {
                                 System.Xml.XmlElement YRef = MyDoc.CreateElement("YRef");
-                                foreach (MyCAM.Parameter Para in Pref.YRef.ListOfSaveParameters)
+                                foreach (MyCAM.Classes.Parameter Para in Pref.YRef.ListOfSaveParameters)
                                     YRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 PrefE.AppendChild(YRef);
@@ -663,7 +663,7 @@ namespace MyCAM.Classes
                             if (Pref.ZRef != null)
                             {
                                 System.Xml.XmlElement ZRef = MyDoc.CreateElement("ZRef");
-                                foreach (MyCAM.Parameter Para in Pref.ZRef.ListOfSaveParameters)
+                                foreach (MyCAM.Classes.Parameter Para in Pref.ZRef.ListOfSaveParameters)
                                     ZRef.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 PrefE.AppendChild(ZRef);
@@ -709,7 +709,7 @@ namespace MyCAM.Classes
                                 if (SubPref.Type == Draw.Preforms.C_Preform.TypeOfPreform.Imported)
                                     SubPrefE.SetAttribute("OriginPoint", SubPref.myDrawing.Point.ToString());
 
-                                foreach (MyCAM.Parameter Para in SubPref.ListOfParameters)
+                                foreach (MyCAM.Classes.Parameter Para in SubPref.ListOfParameters)
                                     SubPrefE.SetAttribute(Para.Name, Para.Value.ToString());
 
                                 if (SubPref.myTool != null)
@@ -770,11 +770,10 @@ namespace MyCAM.Classes
                 // later Open or Save replaces the value.
                 myPath = path;
 
-                    // The argument is true for a normal open and false for an insert, so an insert
-                    // keeps what the views already hold.
-                    W_MainWindow.LeftView.Clear(!insertProject);
-                    W_MainWindow.RightView.Clear(!insertProject);
-                    W_MainWindow.DoubleView.Clear(!insertProject);
+                    // An insert keeps what the views already hold.
+                    if (!insertProject) W_MainWindow.LeftView.Clear();
+                    if (!insertProject) W_MainWindow.RightView.Clear();
+                    if (!insertProject) W_MainWindow.DoubleView.Clear();
                 if (!insertProject) CuttingAndMilling.C_ListOfCuts.Clear();
 
                 W_MainWindow.LeftView.myMillingData.FileName = path;

@@ -309,7 +309,7 @@ namespace MyCAM.Input
         {
             // Generic and Group preforms are never built here; for those types the call does
             // nothing.
-            if (type != C_Preform.TypeOfPreform.Generic && type != C_Preform.TypeOfPreform.Group)
+            if (type != C_Preform.TypeOfPreform.Null && type != C_Preform.TypeOfPreform.Group)
             {
                 if (type != C_Preform.TypeOfPreform.Imported)
                 {

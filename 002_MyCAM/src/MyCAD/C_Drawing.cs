@@ -1,7 +1,6 @@
 using MyCAM.Classes;
 using System;
 using System.Collections.Generic;
-using static MyCAM.My.C_Common;
 
 namespace MyCAM.MyCAD
 {

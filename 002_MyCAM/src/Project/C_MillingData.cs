@@ -1,10 +1,8 @@
 using cadex;
-using CadExViewWPF;
 using MoonSharp.Interpreter;
 using MyCAM.Classes;
 using MyCAM.Draw;
 using MyCAM.Draw.Clamp;
-using MyCAM.Draw.Machine;
 using MyCAM.Draw.Preforms;
 using MyCAM.Draw.Spindle;
 using MyCAM.Optimizers.Clipboard;
@@ -1564,7 +1562,7 @@ namespace MyCAM.Project
             Position.Add(Profile.Location + min);
             Position.Add(Profile.Location + Profile.Length - (ClampWidth + min));
             Position.Add(Profile2.Location + min);
-            Position.Add(Profile2.Location + Profile.Length - (ClampWidth + min));
+            Position.Add(Profile2.Location + Profile2.Length - (ClampWidth + min));
 
             Position.Sort();
             return Position;
@@ -1992,7 +1990,7 @@ namespace MyCAM.Project
             {
                 Position.Add(Profile2.Location - (100 + min));
             }
-            Position.Add(Profile2.Location + Profile.Length - (ClampWidth + min));
+            Position.Add(Profile2.Location + Profile2.Length - (ClampWidth + min));
 
             Position.Sort();
             // Positions are returned sorted, so the index order of the result does not match the

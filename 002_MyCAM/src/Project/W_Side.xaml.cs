@@ -240,7 +240,7 @@ namespace MyCAM.Project
             }
             else
             {
-                DoubleView.myMillingData.Profile2 = new C_Profile(DoubleView.myRoot, LeftView.myMillingData.Profile.Width, LeftView.myMillingData.Profile.Height, LeftView.myMillingData.Profile.Length, LeftView.myMillingData.Profile.Thickness, LeftView.myMillingData.Profile.Angle, true);
+                DoubleView.myMillingData.Profile2 = new C_Profile(DoubleView.myRoot, RightView.myMillingData.Profile.Width, RightView.myMillingData.Profile.Height, RightView.myMillingData.Profile.Length, RightView.myMillingData.Profile.Thickness, RightView.myMillingData.Profile.Angle, true);
             }
         }
 

@@ -143,8 +143,8 @@ namespace MyCAM.Settings
             {
                 // Each extra value is tried as a number, then as a boolean; a later success
                 // overwrites, and values that fit neither are skipped.
-                try { Script.Globals[p.Key] = Convert.ToDouble(p.Value); } catch { }
-                try { Script.Globals[p.Key] = Convert.ToBoolean(p.Value); } catch { }
+                try { Script.Globals[p.Key] = ((JsonElement)p.Value).GetDouble(); } catch { }
+                try { Script.Globals[p.Key] = ((JsonElement)p.Value).GetBoolean(); } catch { }
             }
         }
         public static C_CompletionData[] ScriptHelp()

@@ -155,8 +155,8 @@ namespace MyCAM.Settings
             {
                 // Numbers are tried first, then booleans; whichever converts last is kept, and
                 // anything else is ignored.
-                try { Script.Globals[p.Key] = Convert.ToDouble(p.Value); } catch { }
-                try { Script.Globals[p.Key] = Convert.ToBoolean(p.Value); } catch { }
+                try { Script.Globals[p.Key] = ((JsonElement)p.Value).GetDouble(); } catch { }
+                try { Script.Globals[p.Key] = ((JsonElement)p.Value).GetBoolean(); } catch { }
             }
         }
         public static C_CompletionData[] ScriptHelp()

@@ -34,7 +34,7 @@ namespace MyCAM.Tools
             mySpindle.IsToolShowing = true;
             mySpindle.ChangeTool(myTool);
             mySpindle.Visibility = true;
-            mySpindle.Position();
+            mySpindle.Position(mySpindle.X, mySpindle.Y, mySpindle.Z, mySpindle.Angle);
 
             InitScene();
             InitViewport();
@@ -80,7 +80,7 @@ namespace MyCAM.Tools
         public void Refresh(C_Tool.TypeOfTool type)
         {
             mySpindle.SpindleTool.Refresh(type);
-            mySpindle.Position();
+            mySpindle.Position(mySpindle.X, mySpindle.Y, mySpindle.Z, mySpindle.Angle);
             myScene.Update();
             myScene.Wait();
         }

@@ -29,7 +29,7 @@ namespace MyCAM.View
     {
         #region Variables
 
-        public C_MillingData myMillingData { get; set; }
+        public Project.C_MillingData myMillingData { get; set; }
         public delegate void ChangeDrawDelegate();
         public event ChangeDrawDelegate ChangeDraw;
         public ModelPrs_SceneNode myRoot = new ModelPrs_SceneNode();
@@ -192,7 +192,7 @@ namespace MyCAM.View
                    {
                        // This runs on a worker task. The profile is built mirrored for the right
                        // side, unlike the synchronous OpenProfile, which always passes false.
-                       Insert(new C_Profile(myRoot, new C_Drawing(filename), filename.Remove(0, C_Program.PathProfiles.Length + 1), myMillingData.Side == C_MillingData.TypeOfSide.Right), false);
+                       Insert(new C_Profile(myRoot, new C_Drawing(filename), filename.Remove(0, C_Program.PathProfiles.Length + 1), myMillingData.Side == Project.C_MillingData.TypeOfSide.Right), false);
                        return true;
                    }
                    else { C_States.Add(C_States.TypeState.NoProfileFile, filename); return false; }

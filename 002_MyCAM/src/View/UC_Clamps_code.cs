@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using MyCAM.Classes;
-using MyCAM.Data;
 using MyCAM.Settings;
 
 namespace MyCAM.View

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using MyCAM.Classes;
-using MyCAM.Draw.Select;
 using cadex;
 using MyCAM.Draw;
 using MyCAM.Draw.Preforms;

@@ -1,6 +1,5 @@
 using MyCAM.Classes;
 using MyCAM.Draw.Spindle;
-using MyCAM.Editors;
 using MyCAM.Project;
 using ElvoVan.Translations;
 using System;

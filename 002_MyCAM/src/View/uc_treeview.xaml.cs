@@ -66,7 +66,7 @@ public partial class UC_TreeView : UserControl
         // The view is redrawn only when something was actually deselected.
         if (this.LastPreform != null)
         {
-            this.LastPreform.Select(selected: false);
+            this.LastPreform.Select(false);
             this.LastPreform = null;
             this.myView.Update();
         }
@@ -132,12 +132,12 @@ public partial class UC_TreeView : UserControl
                 C_Preform aPreform = (C_Preform)item.Tag;
                 // The new preform is highlighted before the previous one is cleared, so at most
                 // one preform stays selected after this block.
-                aPreform.Select();
+                aPreform.Select(true);
 
                 // Deselect the last selected preform
                 if (this.LastPreform != null)
                 {
-                    this.LastPreform.Select(selected: false);
+                    this.LastPreform.Select(false);
                 }
                 this.LastPreform = aPreform;
             }
@@ -160,7 +160,7 @@ public partial class UC_TreeView : UserControl
         // Focus loss always clears the highlight and redraws, even when nothing was selected.
         if (this.LastPreform != null)
         {
-            this.LastPreform.Select(selected: false);
+            this.LastPreform.Select(false);
             this.LastPreform = null;
         }
 
@@ -554,7 +554,7 @@ public partial class UC_TreeView : UserControl
     {
         // The new ghost state is the inverse of Profile's flag, whichever profile row opened the
         // menu.
-        this.myView.Ghost(ToGhost: !this.myView.myMillingData.Profile.Ghost);
+        this.myView.Ghost(!this.myView.myMillingData.Profile.Ghost);
     }
 
     private void RemoveProfile_Click(object sender, RoutedEventArgs e)

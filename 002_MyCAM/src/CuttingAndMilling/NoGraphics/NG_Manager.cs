@@ -262,6 +262,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
                 IsMirror = Graphic.Profile.IsMirror
             };
 
+            NoGraphic.ListOfPreforms.Clear();
             foreach (C_Preform preform in Graphic.ListOfPreforms)
             {
                 NoGraphic.ListOfPreforms.Add(GraphicToNoGraphic(Graphic, preform));
@@ -293,6 +294,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
                 IsMirror = Graphic.Profile.IsMirror
             };
 
+            NoGraphic.ListOfPreforms.Clear();
             foreach (C_Preform preform in Graphic.ListOfPreforms)
             {
                 NoGraphic.ListOfPreforms.Add(GraphicToNoGraphic(Graphic, preform));
@@ -318,7 +320,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
                 StopBefore = preform.StopBefore,
                 StopAfter = preform.StopAfter,
 
-                OriginPoint = (preform.myDrawing != null) ? preform.myDrawing.Point : C_Drawing.OriginPoint.CenterOfMass
+                OriginPoint = (preform.myDrawing != null) ? preform.myDrawing.Point : C_Drawing.OriginPoint.Center
             };
 
             foreach (Parameter parameter in preform.ListOfParameters)

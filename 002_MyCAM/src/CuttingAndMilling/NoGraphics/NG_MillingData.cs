@@ -86,9 +86,9 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
             {
                 item.myAnchor.Set(item.AnchorType, item.AnchorPosition, item.AnchorLength);
 
-                item.myAnchor.SetPosition(item.GetParameter("X"));
+                item.myAnchor.SetPosition(item.GetParameter("X"), false);
 
-                item.ChangeParameter("X", item.myAnchor.GetPosition(Profile.Length));
+                item.ChangeParameter("X", item.myAnchor.GetPosition(Profile.Length, false));
             }
         }
 

@@ -7,7 +7,6 @@ using MyCAM.Draw.Preforms;
 using MyCAM.MyCAD;
 using MyCAM.Optimizers.Anchors;
 using MyCAM.Tools;
-using MyCAM.Tools.Types;
 using ElvoVan.Translations;
 
 namespace MyCAM.CuttingAndMilling.NoGraphics

@@ -1,6 +1,5 @@
 using cadex;
 using MyCAM.Classes;
-using MyCAM.Draw.Modeler;
 using MyCAM.MyCAD;
 using MyCAM.Optimizers.Anchors;
 using MyCAM.Output;

@@ -505,7 +505,7 @@ namespace MyCAM.Optimizers.PreformMacros
 
                     return GroupPreform;
                 case C_Preform.TypeOfPreform.Imported:
-                    C_Preform preform1 = View.OpenPreform(Macro.FileName);
+                    C_Preform preform1 = View.OpenPreform(System.IO.Path.Combine(C_Program.PathPreforms, Macro.FileName));
                     // Macro.Tool is null when the file had no Tool element, and Clone then throws.
                     // The caller's catch reports it, and any preforms already inserted stay in the
                     // view.

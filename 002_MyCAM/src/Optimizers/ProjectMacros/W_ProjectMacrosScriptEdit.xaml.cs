@@ -16,7 +16,6 @@ using MyCAM.Output;
 using MyCAM.Settings;
 using System.Windows.Annotations;
 using MyCAM.Classes;
-using MyCAM.Tracker;
 
 namespace MyCAM.Optimizers.ProjectMacros
 {

@@ -18,7 +18,6 @@ using MyCAM.Output;
 using MyCAM.Settings;
 using System.Windows.Annotations;
 using MyCAM.Classes;
-using MyCAM.Tracker;
 using System.Linq;
 
 namespace MyCAM.Optimizers.ProjectMacros

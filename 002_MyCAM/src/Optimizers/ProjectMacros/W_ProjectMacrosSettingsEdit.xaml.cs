@@ -13,7 +13,6 @@ using ICSharpCode.AvalonEdit.Utils;
 using MyCAM.CodeEditor;
 using System.Windows.Annotations;
 using MyCAM.Classes;
-using MyCAM.Tracker;
 
 namespace MyCAM.Optimizers.ProjectMacros
 {

@@ -279,7 +279,7 @@ namespace MyCAM.Optimizers.Templates
 			switch (xmlpreform.Type)
 			{
 				case C_Preform.TypeOfPreform.Imported:
-					C_Preform pImported = View.OpenPreform(xmlpreform.FileName);
+					C_Preform pImported = View.OpenPreform(System.IO.Path.Combine(C_Program.PathPreforms, xmlpreform.FileName));
 					if (pImported != null)
 					{
 						pImported.IsRightSide = xmlpreform.IsRightSide;
