@@ -1,0 +1,155 @@
+// Stand-in for the CAD engine (namespace cadex): models, their parts and assemblies, B-rep
+// representations with their appearance, and the bounding-box algorithm.
+using System.Collections.Generic;
+
+namespace cadex
+{
+    public class ModelData_Color
+    {
+        internal readonly int myRed;
+        internal readonly int myGreen;
+        internal readonly int myBlue;
+        internal readonly int myAlpha;
+
+        /// <summary>
+        /// 0xRRGGBB, opaque.
+        /// </summary>
+        public ModelData_Color(int theRgb)
+            : this((theRgb >> 16) & 0xFF, (theRgb >> 8) & 0xFF, theRgb & 0xFF)
+        {
+        }
+
+        public ModelData_Color(int theRed, int theGreen, int theBlue)
+            : this(theRed, theGreen, theBlue, 255)
+        {
+        }
+
+        public ModelData_Color(int theRed, int theGreen, int theBlue, int theAlpha)
+        {
+            myRed = theRed;
+            myGreen = theGreen;
+            myBlue = theBlue;
+            myAlpha = theAlpha;
+        }
+    }
+
+    public class ModelData_Material
+    {
+        internal readonly ModelData_Color myAmbient;
+        internal readonly ModelData_Color myDiffuse;
+        internal readonly ModelData_Color mySpecular;
+        internal readonly ModelData_Color myEmissive;
+        internal readonly float myShininess;
+
+        public ModelData_Material(ModelData_Color theAmbient, ModelData_Color theDiffuse, ModelData_Color theSpecular, ModelData_Color theEmissive, float theShininess)
+        {
+            myAmbient = theAmbient;
+            myDiffuse = theDiffuse;
+            mySpecular = theSpecular;
+            myEmissive = theEmissive;
+            myShininess = theShininess;
+        }
+    }
+
+    public class ModelData_Appearance
+    {
+        internal readonly ModelData_Material myMaterial;
+
+        public ModelData_Appearance(ModelData_Material theMaterial)
+        {
+            myMaterial = theMaterial;
+        }
+    }
+
+    public abstract class ModelData_Representation : Base_PublicObject
+    {
+        internal abstract void AddToBox(ModelData_Box theBox);
+    }
+
+    public class ModelData_BRepRepresentation : ModelData_Representation
+    {
+        private readonly ModelData_Shape myShape;
+        internal readonly Dictionary<ModelData_Shape, ModelData_Appearance> myAppearances = new Dictionary<ModelData_Shape, ModelData_Appearance>();
+
+        public ModelData_BRepRepresentation(ModelData_Shape theShape)
+        {
+            myShape = theShape;
+        }
+
+        public void SetAppearance(ModelData_Shape theShape, ModelData_Appearance theAppearance)
+        {
+            myAppearances[theShape] = theAppearance;
+        }
+
+        internal override void AddToBox(ModelData_Box theBox)
+        {
+            myShape.AddToBox(theBox);
+        }
+    }
+
+    public abstract class ModelData_SceneGraphElement : Base_PublicObject
+    {
+        internal abstract void AddToBox(ModelData_Box theBox);
+    }
+
+    public class ModelData_Part : ModelData_SceneGraphElement
+    {
+        private readonly ModelData_BRepRepresentation myBRep;
+
+        public ModelData_Part(ModelData_BRepRepresentation theBRep)
+        {
+            myBRep = theBRep;
+        }
+
+        public ModelData_BRepRepresentation BRepRepresentation() { return myBRep; }
+
+        internal override void AddToBox(ModelData_Box theBox)
+        {
+            myBRep?.AddToBox(theBox);
+        }
+    }
+
+    public class ModelData_Assembly : ModelData_SceneGraphElement
+    {
+        internal readonly List<ModelData_SceneGraphElement> myInstances = new List<ModelData_SceneGraphElement>();
+
+        public void AddInstance(ModelData_SceneGraphElement theElement)
+        {
+            myInstances.Add(theElement);
+        }
+
+        internal override void AddToBox(ModelData_Box theBox)
+        {
+            foreach (ModelData_SceneGraphElement anInstance in myInstances)
+            {
+                anInstance.AddToBox(theBox);
+            }
+        }
+    }
+
+    public class ModelData_Model : Base_PublicObject
+    {
+        internal readonly List<ModelData_SceneGraphElement> myRoots = new List<ModelData_SceneGraphElement>();
+
+        public void AddRoot(ModelData_SceneGraphElement theElement)
+        {
+            myRoots.Add(theElement);
+        }
+    }
+
+    public static class ModelAlgo_BoundingBox
+    {
+        /// <summary>
+        /// Sets the box to the box of the model's geometry, in the model's own coordinates. An
+        /// empty model gives a void box.
+        /// </summary>
+        public static void Compute(ModelData_Model theModel, ModelData_Box theBox)
+        {
+            theBox.Clear();
+            foreach (ModelData_SceneGraphElement aRoot in theModel.myRoots)
+            {
+                aRoot.AddToBox(theBox);
+            }
+        }
+    }
+}
