@@ -8,15 +8,8 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 
-using CadEx.Geometry.MBB;
-using CadEx.Transform;
-using CadExViewControl;
 using ElvoVan.Common.UI;
 using MyCAM.Classes;
-using CadEx.Data;
-using CadEx.Foundation;
-using CadEx.Foundation.Color;
-using CadEx.Geometry;
 
 
 public static partial class Lcad
