@@ -36,13 +36,13 @@ public class LanguagesTests
     public void LoadsAFolderSwitchesAndTranslates()
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(Path.Combine(folder, "Español.xml"),
-            "<Language Name=\"Español\"><Translation Text=\"Open\" Translated=\"Abrir\"/></Language>");
+        File.WriteAllText(Path.Combine(folder, "Français.xml"),
+            "<Language Name=\"Français\"><Translation Text=\"Open\" Translated=\"Ouvrir\"/></Language>");
         File.WriteAllText(Path.Combine(folder, "English.xml"), "<Language Name=\"English\"></Language>");
         File.WriteAllText(Path.Combine(folder, "Skipped.txt"), "<Language Name=\"Skipped\"></Language>");
 
         Assert.Null(AsyncVoidContext.Run(() => Languages.Initialize(folder)));
-        Assert.Contains("Español", Languages.Names);
+        Assert.Contains("Français", Languages.Names);
         Assert.Contains("English", Languages.Names);
         Assert.DoesNotContain("Skipped", Languages.Names);
 
@@ -51,8 +51,8 @@ public class LanguagesTests
         Languages.OnChangeLanguage += count;
         try
         {
-            Languages.SetLanguage("Español");
-            Assert.Equal("Abrir", Languages.GetTranslation("Open"));
+            Languages.SetLanguage("Français");
+            Assert.Equal("Ouvrir", Languages.GetTranslation("Open"));
             Assert.Equal("Close", Languages.GetTranslation("Close"));
 
             Languages.SetLanguage("English");
@@ -68,6 +68,16 @@ public class LanguagesTests
             Languages.OnChangeLanguage -= count;
             Languages.SetLanguage("Español");
         }
+    }
+
+    [Fact]
+    public void TheShippedLanguagesLoadAndTranslate()
+    {
+        Assert.Null(AsyncVoidContext.Run(() => Languages.Initialize(Path.Combine(AppContext.BaseDirectory, "Languages"))));
+
+        Languages.SetLanguage("Español");
+        Assert.Equal("Abrir proyecto", Languages.GetTranslation("Open project"));
+        Assert.Contains("English", Languages.Names);
     }
 
     [Fact]
