@@ -44,15 +44,21 @@ public class MillingDataTests
     public void GetPreformsPlacesGroupMembersAtTableCoordinates()
     {
         C_MillingData data = new(null!);
+        C_Preform hole = Hole(50);
         C_Preform group = new(root, [Hole(100, 10)]);
         group.Move(1000, 5, 0);
+        data.Insert(hole);
         data.Insert(group);
+        data.AutomaticSort = false;
 
-        C_Preform member = Assert.Single(data.GetPreforms());
+        List<C_Preform> preforms = data.GetPreforms();
 
+        // The member keeps its place in the manual order.
+        Assert.Equal(hole, preforms[0]);
+        C_Preform member = preforms[1];
         Assert.Equal((1100.0, 15.0), (member.GetParameter("X"), member.GetParameter("Y")));
         Assert.Equal(100, group.ListOfPreforms[0].GetParameter("X"));
-        Assert.Equal([group.ListOfPreforms[0]], data.Sorting.SortedPreforms);
+        Assert.Equal([hole, group.ListOfPreforms[0]], data.Sorting.SortedPreforms);
     }
 
     [Fact]

@@ -228,6 +228,7 @@ namespace MyCAM.Project
                     // -9999 is passed as every placement value of the clone; the Move below then
                     // places it.
                     var pre = p.Clone(new ModelPrs_SceneNode(), -9999, -9999, -9999, -9999);
+                    pre.Index = p.Index;
                     pre.Move(g.GetParameter("X", 0) + pre.GetParameter("X", 0),
                         g.GetParameter("Y", 0) + pre.GetParameter("Y", 0),
                         g.GetParameter("Z", 0) + pre.GetParameter("Z", 0));
