@@ -262,7 +262,6 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
                 IsMirror = Graphic.Profile.IsMirror
             };
 
-            NoGraphic.ListOfPreforms.Clear();
             foreach (C_Preform preform in Graphic.ListOfPreforms)
             {
                 NoGraphic.ListOfPreforms.Add(GraphicToNoGraphic(Graphic, preform));
