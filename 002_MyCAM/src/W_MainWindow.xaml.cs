@@ -84,12 +84,14 @@ public partial class W_MainWindow : Window
             M_File.Items.Remove(SeparatorPreformMacros);
             M_File.Items.Remove(M_PreformMacros);
             ChangeView(1);
+            RightSide.Visibility = DoubleSide.Visibility = Visibility.Hidden;
             ListOfCuts.MainWindow = this; // I need a reference
         }
         else
         {
             M_Main.Items.Remove(M_Visualization);
             M_Main.Items.Remove(M_ListOfCuts);
+            ListOfCuts.Visibility = Visibility.Hidden;
             // ChangeSide puts the preform macro entries back into the File menu for the left side,
             // so their removal in the other branch is not repeated here.
             ChangeSide(0);
