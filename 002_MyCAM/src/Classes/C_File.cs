@@ -74,6 +74,8 @@ namespace MyCAM.Classes
                     // the current culture. A file is therefore read back the same way only under
                     // the same number format.
                     BarE.SetAttribute("Length", Bar.Length.ToString());
+                    BarE.SetAttribute("Angle", Bar.Angle.ToString());
+                    BarE.SetAttribute("IsMirror", Bar.IsMirror.ToString());
 
                     foreach (CuttingAndMilling.C_Cut Cut in Bar.ListOfCuts)
                     {
@@ -859,6 +861,14 @@ namespace MyCAM.Classes
 
                                         case "Length":
                                             Bar.Length = Convert.ToDouble(MyTxtReader.Value);
+                                            break;
+
+                                        case "Angle":
+                                            Bar.Angle = Convert.ToDouble(MyTxtReader.Value);
+                                            break;
+
+                                        case "IsMirror":
+                                            Bar.IsMirror = Convert.ToBoolean(MyTxtReader.Value);
                                             break;
 
                                         default:

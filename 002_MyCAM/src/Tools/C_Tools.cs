@@ -136,7 +136,7 @@ namespace MyCAM.Tools
         /// Reads the library, from the external copy when synchronized and present, else the local
         /// file, or from a given filename as an import.
         /// </summary>
-        public static async void Open(bool fileChanged = false, string filename = "-")
+        public static async Task Open(bool fileChanged = false, string filename = "-")
         {
             // When reacting to a detected change, the watcher is paused so the reload and any
             // following save do not retrigger it.

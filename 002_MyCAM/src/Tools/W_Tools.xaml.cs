@@ -58,7 +58,7 @@ namespace MyCAM.Tools
             }
         }
 
-        private void B_Import_Click(object sender, RoutedEventArgs e)
+        private async void B_Import_Click(object sender, RoutedEventArgs e)
         {
             string path = OpenFileDialog();
             // Both dialog helpers return an empty string on cancel or error, and that is the only
@@ -67,7 +67,7 @@ namespace MyCAM.Tools
             {
                 // Open is called with false and Export calls Save with true, so the flag has a
                 // different meaning for each call. The meaning comes from C_Tools.
-                C_Tools.Open(false, path);
+                await C_Tools.Open(false, path);
 
                 this.DataGrid.ItemsSource = null;
                 this.DataGrid.ItemsSource = C_Tools.ListOfTools;

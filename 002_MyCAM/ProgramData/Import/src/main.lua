@@ -9,9 +9,9 @@
 -- of the lines whose first field is Code, it reads
 --   code;profile;width;height;length[;thickness]
 --   code;operation;type;x;y;z;angle;depth[;name=value...]
--- into the left view. type is Circle, Rectangle, KeySlot, Slot, Hole or SideMilling; the
--- name=value fields give the type's parameters (Diameter, Width, Height, Length, Rotation,
--- MaDiameter, MiDiameter, Steps). The tool is chosen with AutomaticToolSelection.
+-- into the left view, after clearing its preforms. type is Circle, Rectangle, KeySlot, Slot, Hole
+-- or SideMilling; the name=value fields give the type's parameters (Diameter, Width, Height,
+-- Length, Rotation, MaDiameter, MiDiameter, Steps). The tool is chosen with AutomaticToolSelection.
 
 local function Split(line)
     local fields = {}
@@ -88,6 +88,7 @@ end
 
 local function ReadMillingData()
     local view = LeftView
+    view:ClearPreforms()
     for line in io.lines(FileName) do
         local f = Split(line)
         if f[1] == Code and f[2] == "profile" then
