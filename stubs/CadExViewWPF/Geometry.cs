@@ -27,12 +27,10 @@ namespace cadex
     public class ModelData_Point2dd
     {
         private readonly double myX;
-        internal readonly double myY;
 
         public ModelData_Point2dd(double theX, double theY)
         {
             myX = theX;
-            myY = theY;
         }
 
         public double X() { return myX; }
@@ -40,13 +38,8 @@ namespace cadex
 
     public class ModelData_Box2d
     {
-        internal readonly ModelData_Point2dd myMin;
-        internal readonly ModelData_Point2dd myMax;
-
         public ModelData_Box2d(ModelData_Point2dd theMin, ModelData_Point2dd theMax)
         {
-            myMin = theMin;
-            myMax = theMax;
         }
     }
 
@@ -175,25 +168,21 @@ namespace cadex
     }
 
     /// <summary>
-    /// A frame like ModelData_Axis2Placement, used to place planes.
+    /// A frame like ModelData_Axis2Placement, used to place planes. A face's box is that of its
+    /// wires, so the frame is not kept.
     /// </summary>
     public class ModelData_Axis3Placement
     {
-        internal readonly ModelData_Axis2Placement myFrame;
-
         public ModelData_Axis3Placement()
         {
-            myFrame = new ModelData_Axis2Placement();
         }
 
         public ModelData_Axis3Placement(ModelData_Axis2Placement theFrame)
         {
-            myFrame = theFrame;
         }
 
         public ModelData_Axis3Placement(ModelData_Point theLocation, ModelData_Direction theDirection, ModelData_Direction theXDirection)
         {
-            myFrame = new ModelData_Axis2Placement(theLocation, theDirection, theXDirection);
         }
     }
 
@@ -567,11 +556,8 @@ namespace cadex
 
     public class ModelData_Plane : ModelData_Surface
     {
-        internal readonly ModelData_Axis3Placement myPosition;
-
         public ModelData_Plane(ModelData_Axis3Placement thePosition)
         {
-            myPosition = thePosition;
         }
     }
 }

@@ -4,60 +4,36 @@ using System.Collections.Generic;
 
 namespace cadex
 {
+    // Colours, materials and appearances are not kept: nothing is drawn.
     public class ModelData_Color
     {
-        internal readonly int myRed;
-        internal readonly int myGreen;
-        internal readonly int myBlue;
-        internal readonly int myAlpha;
-
         /// <summary>
         /// 0xRRGGBB, opaque.
         /// </summary>
         public ModelData_Color(int theRgb)
-            : this((theRgb >> 16) & 0xFF, (theRgb >> 8) & 0xFF, theRgb & 0xFF)
         {
         }
 
         public ModelData_Color(int theRed, int theGreen, int theBlue)
-            : this(theRed, theGreen, theBlue, 255)
         {
         }
 
         public ModelData_Color(int theRed, int theGreen, int theBlue, int theAlpha)
         {
-            myRed = theRed;
-            myGreen = theGreen;
-            myBlue = theBlue;
-            myAlpha = theAlpha;
         }
     }
 
     public class ModelData_Material
     {
-        internal readonly ModelData_Color myAmbient;
-        internal readonly ModelData_Color myDiffuse;
-        internal readonly ModelData_Color mySpecular;
-        internal readonly ModelData_Color myEmissive;
-        internal readonly float myShininess;
-
         public ModelData_Material(ModelData_Color theAmbient, ModelData_Color theDiffuse, ModelData_Color theSpecular, ModelData_Color theEmissive, float theShininess)
         {
-            myAmbient = theAmbient;
-            myDiffuse = theDiffuse;
-            mySpecular = theSpecular;
-            myEmissive = theEmissive;
-            myShininess = theShininess;
         }
     }
 
     public class ModelData_Appearance
     {
-        internal readonly ModelData_Material myMaterial;
-
         public ModelData_Appearance(ModelData_Material theMaterial)
         {
-            myMaterial = theMaterial;
         }
     }
 
@@ -69,7 +45,6 @@ namespace cadex
     public class ModelData_BRepRepresentation : ModelData_Representation
     {
         private readonly ModelData_Shape myShape;
-        internal readonly Dictionary<ModelData_Shape, ModelData_Appearance> myAppearances = new Dictionary<ModelData_Shape, ModelData_Appearance>();
 
         public ModelData_BRepRepresentation(ModelData_Shape theShape)
         {
@@ -78,7 +53,6 @@ namespace cadex
 
         public void SetAppearance(ModelData_Shape theShape, ModelData_Appearance theAppearance)
         {
-            myAppearances[theShape] = theAppearance;
         }
 
         internal override void AddToBox(ModelData_Box theBox)

@@ -48,29 +48,14 @@ namespace cadex
 
     /// <summary>
     /// A node of a scene: children, a parent, a transformation (kept and given back as copies) and
-    /// display, visibility and selection modes.
+    /// a visibility mode.
     /// </summary>
     public class ModelPrs_SceneNode : Base_PublicObject
     {
-        internal readonly Base_PublicObject myObject;
         internal readonly List<ModelPrs_SceneNode> myChildren = new List<ModelPrs_SceneNode>();
         private ModelPrs_SceneNode myParent;
         private ModelData_Transformation myTransformation = new ModelData_Transformation();
-        internal ModelPrs_DisplayMode myDisplayMode;
         private ModelPrs_VisibilityMode myVisibilityMode;
-        internal ModelPrs_SelectionMode mySelectionMode;
-
-        public ModelPrs_SceneNode()
-        {
-        }
-
-        /// <summary>
-        /// A node presenting a scene-graph element or a representation.
-        /// </summary>
-        internal ModelPrs_SceneNode(Base_PublicObject theObject)
-        {
-            myObject = theObject;
-        }
 
         public void AddChildNode(ModelPrs_SceneNode theNode)
         {
@@ -104,80 +89,43 @@ namespace cadex
             myTransformation = theTransformation.Copy();
         }
 
-        public void SetDisplayMode(ModelPrs_DisplayMode theMode) { myDisplayMode = theMode; }
+        public void SetDisplayMode(ModelPrs_DisplayMode theMode) { }
 
         public ModelPrs_VisibilityMode VisibilityMode() { return myVisibilityMode; }
 
         public void SetVisibilityMode(ModelPrs_VisibilityMode theMode) { myVisibilityMode = theMode; }
 
-        public void SetSelectionMode(ModelPrs_SelectionMode theMode) { mySelectionMode = theMode; }
+        public void SetSelectionMode(ModelPrs_SelectionMode theMode) { }
     }
 
+    /// <summary>
+    /// Nothing is drawn, so a node made here presents nothing.
+    /// </summary>
     public class ModelPrs_SceneNodeFactory
     {
         public ModelPrs_SceneNode CreateNode(ModelData_SceneGraphElement theElement)
         {
-            return new ModelPrs_SceneNode(theElement);
+            return new ModelPrs_SceneNode();
         }
 
         public ModelPrs_SceneNode CreateNode(ModelData_Representation theRepresentation)
         {
-            return new ModelPrs_SceneNode(theRepresentation);
+            return new ModelPrs_SceneNode();
         }
 
-        /// <summary>
-        /// A node for the model with a node per root under it: an assembly's node holds a node per
-        /// instance, and a part's node holds a node for its B-rep when the mask asks for it.
-        /// </summary>
         public ModelPrs_SceneNode CreateGraph(ModelData_Model theModel, ModelData_RepresentationMask theMask)
         {
-            ModelPrs_SceneNode aNode = new ModelPrs_SceneNode(theModel);
-            foreach (ModelData_SceneGraphElement aRoot in theModel.myRoots)
-            {
-                aNode.AddChildNode(CreateGraph(aRoot, theMask));
-            }
-            return aNode;
-        }
-
-        private ModelPrs_SceneNode CreateGraph(ModelData_SceneGraphElement theElement, ModelData_RepresentationMask theMask)
-        {
-            ModelPrs_SceneNode aNode = CreateNode(theElement);
-            if (theElement is ModelData_Assembly anAssembly)
-            {
-                foreach (ModelData_SceneGraphElement anInstance in anAssembly.myInstances)
-                {
-                    aNode.AddChildNode(CreateGraph(anInstance, theMask));
-                }
-            }
-            else if (theElement is ModelData_Part aPart && aPart.BRepRepresentation() != null
-                     && (theMask & (ModelData_RepresentationMask.ModelData_RM_BRep | ModelData_RepresentationMask.ModelData_RM_Solid)) != 0)
-            {
-                aNode.AddChildNode(CreateNode(aPart.BRepRepresentation()));
-            }
-            return aNode;
+            return new ModelPrs_SceneNode();
         }
     }
 
     /// <summary>
-    /// Picked nodes, each with the shapes picked in it (none when the whole node was picked).
+    /// Picked nodes. Nothing is ever picked, so there is nothing to visit.
     /// </summary>
     public class ModelPrs_Selection
     {
-        private readonly List<KeyValuePair<ModelPrs_SceneNode, ModelData_ShapeList>> myItems = new List<KeyValuePair<ModelPrs_SceneNode, ModelData_ShapeList>>();
-
         public void Accept(ModelPrs_SelectionVisitor theVisitor)
         {
-            foreach (KeyValuePair<ModelPrs_SceneNode, ModelData_ShapeList> anItem in myItems)
-            {
-                if (anItem.Value == null)
-                {
-                    theVisitor.Visit(anItem.Key);
-                }
-                else
-                {
-                    theVisitor.Visit(anItem.Key, anItem.Value);
-                }
-            }
         }
     }
 
@@ -203,32 +151,30 @@ namespace cadex
         }
     }
 
+    /// <summary>
+    /// Nothing is ever picked, so no observer is notified.
+    /// </summary>
     public class ModelPrs_SelectionManager
     {
-        internal readonly List<ModelPrs_SelectionChangesObserver> myObservers = new List<ModelPrs_SelectionChangesObserver>();
-
         public void Register(ModelPrs_SelectionChangesObserver theObserver)
         {
-            myObservers.Add(theObserver);
         }
     }
 
     /// <summary>
-    /// The roots shown in viewports. Update and Wait have nothing to draw.
+    /// The scene shown in viewports. Nothing is drawn, so its roots are not kept, and Update and
+    /// Wait have nothing to draw.
     /// </summary>
     public class ModelPrs_Scene : Base_PublicObject
     {
-        internal readonly List<ModelPrs_SceneNode> myRoots = new List<ModelPrs_SceneNode>();
         private readonly ModelPrs_SelectionManager mySelectionManager = new ModelPrs_SelectionManager();
 
         public void AddRoot(ModelPrs_SceneNode theNode)
         {
-            myRoots.Add(theNode);
         }
 
         public void Clear()
         {
-            myRoots.Clear();
         }
 
         public ModelPrs_SelectionManager SelectionManager() { return mySelectionManager; }

@@ -9,11 +9,8 @@ namespace cadex
 
     public class Base_UTF16String
     {
-        internal readonly string myValue;
-
         public Base_UTF16String(string theValue)
         {
-            myValue = theValue;
         }
     }
 
@@ -23,21 +20,15 @@ namespace cadex
 
     public class DWG_ReaderParameters
     {
-        internal Base_LengthUnit myLengthUnit;
-        internal bool myReadDrawing;
+        public void SetLengthUnit(Base_LengthUnit theUnit) { }
 
-        public void SetLengthUnit(Base_LengthUnit theUnit) { myLengthUnit = theUnit; }
-
-        public void SetReadDrawing(bool theValue) { myReadDrawing = theValue; }
+        public void SetReadDrawing(bool theValue) { }
     }
 
     public class ModelData_ModelReader
     {
-        internal IGES_ReaderParameters myParameters;
-
         public void SetReaderParameters(IGES_ReaderParameters theParameters)
         {
-            myParameters = theParameters;
         }
 
         /// <summary>

@@ -38,17 +38,14 @@ namespace cadex
     }
 
     /// <summary>
-    /// A shape. Reversed() gives a new shape of the same geometry with the opposite orientation.
+    /// A shape. Reversed() gives a new shape of the same geometry; nothing here reads its
+    /// orientation, so none is kept.
     /// </summary>
     public abstract class ModelData_Shape : Base_PublicObject
     {
-        private bool myIsReversed;
-
         public ModelData_Shape Reversed()
         {
-            ModelData_Shape aShape = (ModelData_Shape)MemberwiseClone();
-            aShape.myIsReversed = !myIsReversed;
-            return aShape;
+            return (ModelData_Shape)MemberwiseClone();
         }
 
         public abstract ModelData_ShapeType Type();
@@ -146,12 +143,10 @@ namespace cadex
     /// </summary>
     public class ModelData_Face : ModelData_Shape
     {
-        internal readonly ModelData_Surface mySurface;
         private readonly List<ModelData_Wire> myWires = new List<ModelData_Wire>();
 
         public ModelData_Face(ModelData_Surface theSurface)
         {
-            mySurface = theSurface;
         }
 
         /// <summary>

@@ -34,52 +34,38 @@ namespace cadex
 
     public class ModelPrs_BackgroundStyle
     {
-        internal readonly ModelData_Color myColor;
-
         public ModelPrs_BackgroundStyle(ModelData_Color theColor)
         {
-            myColor = theColor;
         }
     }
 
     public class ModelPrs_ViewCubeStyle
     {
-        internal ModelData_Color myNormalColor;
-        internal ModelData_Color myHoveredColor;
-        internal ModelData_Color myPressedColor;
-        internal ModelData_Color myTextColor;
-        internal ModelData_Color myTrihedronTextColor;
+        public void SetNormalColor(ModelData_Color theColor) { }
 
-        public void SetNormalColor(ModelData_Color theColor) { myNormalColor = theColor; }
+        public void SetHoveredColor(ModelData_Color theColor) { }
 
-        public void SetHoveredColor(ModelData_Color theColor) { myHoveredColor = theColor; }
+        public void SetPressedColor(ModelData_Color theColor) { }
 
-        public void SetPressedColor(ModelData_Color theColor) { myPressedColor = theColor; }
+        public void SetTextColor(ModelData_Color theColor) { }
 
-        public void SetTextColor(ModelData_Color theColor) { myTextColor = theColor; }
-
-        public void SetTrihedronTextColor(ModelData_Color theColor) { myTrihedronTextColor = theColor; }
+        public void SetTrihedronTextColor(ModelData_Color theColor) { }
     }
 
     /// <summary>
-    /// Moves the node it is attached to with the mouse; here it only keeps its mode and node.
+    /// Moves the node it is attached to with the mouse; there is no mouse here, so it does nothing.
     /// </summary>
     public class ModelPrs_Manipulator
     {
-        internal ModelPrs_ManipulatorMode myMode;
-        internal ModelPrs_SceneNode myNode;
+        public void SetMode(ModelPrs_ManipulatorMode theMode) { }
 
-        public void SetMode(ModelPrs_ManipulatorMode theMode) { myMode = theMode; }
+        public void AttachTo(ModelPrs_SceneNode theNode) { }
 
-        public void AttachTo(ModelPrs_SceneNode theNode) { myNode = theNode; }
-
-        public void Detach() { myNode = null; }
+        public void Detach() { }
     }
 
     public class ModelPrsWPF_ViewPort : Control
     {
-        internal ModelPrs_Scene myScene;
-
         public ModelPrs_BackgroundStyle BackgroundStyle { get; set; }
 
         public ModelPrs_CameraPositionType CameraPositionType { get; set; }
@@ -104,7 +90,6 @@ namespace cadex
 
         public void AttachToScene(ModelPrs_Scene theScene)
         {
-            myScene = theScene;
         }
 
         /// <summary>

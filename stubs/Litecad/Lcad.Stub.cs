@@ -1,7 +1,7 @@
 // Stand-in for the LiteCAD engine (the rest of class Lcad, beside src/Lcad.cs): drawings, their block, entities and
 // polyline vertices are kept in memory with their properties, so what the program puts or adds it reads back. Nothing
 // is drawn: windows, property panes and status bars are plain handles. Drawings load from and save to ASCII DXF
-// (LINE, ARC, CIRCLE, POINT, LWPOLYLINE, POLYLINE); a file it cannot parse leaves the drawing empty.
+// (LINE, ARC, CIRCLE, POINT, LWPOLYLINE); a file it cannot parse leaves the drawing empty.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,7 +32,6 @@ public static partial class Lcad
 
     // Handle 0 holds the engine's own properties (registration string, status bar height).
     private static readonly Dictionary<IntPtr, Obj> Objs = new() { [IntPtr.Zero] = new Obj() };
-    private static readonly Dictionary<int, F_LCEVENT> EventProcs = new();
     private static long lastHandle;
 
     //-----------------------------------------------------------------
@@ -100,26 +99,15 @@ public static partial class Lcad
         return null;
     }
 
-    // A line keeps its start when its end, angle or length is put.
+    // A line keeps its start when its angle or length is put.
     private static bool SetGeometry(Obj o, int id, double v)
     {
-        switch (o.Kind, id)
-        {
-            case (KPoint, 5102): o.Items[0].X = v; return true;
-            case (KPoint, 5103): o.Items[0].Y = v; return true;
-            case (KLine, 5134): o.Items[1].X = v; return true;
-            case (KLine, 5135): o.Items[1].Y = v; return true;
-            case (KLine, 5140):
-            case (KLine, 5141):
-                double a = id == 5140 ? v : Geometry(o, 5140)!.Value, l = id == 5141 ? v : Geometry(o, 5141)!.Value;
-                o.Items[1].X = o.Items[0].X + l * Math.Cos(a);
-                o.Items[1].Y = o.Items[0].Y + l * Math.Sin(a);
-                return true;
-            case (KVertex, 10001): o.X = v; return true;
-            case (KVertex, 10002): o.Y = v; return true;
-            case (KVertex, 10021): o.B = v; return true;
-        }
-        return false;
+        if (o.Kind != KLine || id is not (5140 or 5141))
+            return false;
+        double a = id == 5140 ? v : Geometry(o, 5140)!.Value, l = id == 5141 ? v : Geometry(o, 5141)!.Value;
+        o.Items[1].X = o.Items[0].X + l * Math.Cos(a);
+        o.Items[1].Y = o.Items[0].Y + l * Math.Sin(a);
+        return true;
     }
 
     //-----------------------------------------------------------------
@@ -211,21 +199,11 @@ public static partial class Lcad
         return true;
     }
 
-    // The nearest entity of the window's drawing within delta of (x, y), or 0.
-    public static IntPtr WndGetEntByPoint2(IntPtr hLcWnd, double x, double y, double delta)
-    {
-        if (Find(hLcWnd, KWindow)?.Drawing is not Obj drw)
-            return IntPtr.Zero;
-        var hit = Live(drw.Items[0]).Select(e => (e, d: DistTo(e, x, y))).Where(t => t.d <= delta).OrderBy(t => t.d).FirstOrDefault();
-        return hit.e?.Handle ?? IntPtr.Zero;
-    }
+    // Picking needs the engine's mouse events, which are never raised here: nothing is found.
+    public static IntPtr WndGetEntByPoint2(IntPtr hLcWnd, double x, double y, double delta) => IntPtr.Zero;
 
-    // No event is raised here: the procedure is only kept.
-    public static bool EventSetProc(int eventId, F_LCEVENT proc, int prmInt, IntPtr prmHandle)
-    {
-        EventProcs[eventId] = proc;
-        return true;
-    }
+    // No event is raised here.
+    public static bool EventSetProc(int eventId, F_LCEVENT proc, int prmInt, IntPtr prmHandle) => true;
 
     public static void EventReturnCode(int code)
     {
@@ -542,28 +520,6 @@ public static partial class Lcad
         return area;
     }
 
-    private static double DistTo(Obj e, double x, double y)
-    {
-        var vs = Verts(e);
-        if (e.Kind == KCircle)
-            return Math.Abs(double.Hypot(x - vs[0].X, y - vs[0].Y) - e.B);
-        double d = vs.Select(v => double.Hypot(x - v.X, y - v.Y)).DefaultIfEmpty(double.MaxValue).Min();
-        foreach (var (p, q) in Segs(vs, Closed(e)))
-        {
-            if (p.B != 0)
-            {
-                var a = Arc(p, q);
-                if (InSweep(a.A0, a.Sweep, Math.Atan2(y - a.Y, x - a.X)))
-                    d = Math.Min(d, Math.Abs(double.Hypot(x - a.X, y - a.Y) - a.R));
-                continue;
-            }
-            double dx = q.X - p.X, dy = q.Y - p.Y, l2 = dx * dx + dy * dy;
-            double t = l2 == 0 ? 0 : Math.Clamp(((x - p.X) * dx + (y - p.Y) * dy) / l2, 0, 1);
-            d = Math.Min(d, double.Hypot(x - p.X - t * dx, y - p.Y - t * dy));
-        }
-        return d;
-    }
-
     // Same path the other way: vertex order reversed, each segment's bulge negated.
     private static List<V> Reverse(List<V> vs)
     {
@@ -624,7 +580,6 @@ public static partial class Lcad
         bool inEntities = false, found = false;
         string type = "";
         var groups = new List<(int Code, string Value)>();
-        Obj? pline = null;
         for (int i = 0; i + 1 < lines.Length; i += 2)
         {
             if (!int.TryParse(lines[i].Trim(), out int code))
@@ -638,7 +593,7 @@ public static partial class Lcad
             if (type == "SECTION" && groups.Contains((2, "ENTITIES")))
                 found = inEntities = true;
             else if (inEntities)
-                pline = AddDxf(blk, type, groups, pline);
+                AddDxf(blk, type, groups);
             if (value == "ENDSEC")
                 inEntities = false;
             type = value;
@@ -647,8 +602,8 @@ public static partial class Lcad
         return found;
     }
 
-    // Adds one DXF entity; returns the POLYLINE that later VERTEX records belong to.
-    private static Obj? AddDxf(Obj blk, string type, List<(int Code, string Value)> groups, Obj? pline)
+    // Adds one DXF entity.
+    private static void AddDxf(Obj blk, string type, List<(int Code, string Value)> groups)
     {
         double F(int code) => groups.Where(g => g.Code == code).Select(g => Num(g.Value)).FirstOrDefault();
         var vs = new List<V>();
@@ -661,8 +616,8 @@ public static partial class Lcad
             else if (code == 42 && vs.Count > 0)
                 vs[^1] = vs[^1] with { B = Num(value) };
         }
-        if (vs.Count == 0 && type != "SEQEND")
-            return pline;
+        if (vs.Count == 0)
+            return;
         if (type == "LINE")
             vs.Add(new V(F(11), F(21), 0));
         if (type == "ARC")
@@ -676,9 +631,6 @@ public static partial class Lcad
                 new V(c.X + r * Math.Cos(a1), c.Y + r * Math.Sin(a1), 0)
             };
         }
-        // Extrusion (0, 0, -1): the entity's own x axis points the other way.
-        if ((type is "ARC" or "CIRCLE" or "LWPOLYLINE") && F(230) < 0)
-            vs = vs.Select(v => new V(-v.X, v.Y, -v.B)).ToList();
         bool closed = ((int)F(70) & 1) == 1;
         switch (type)
         {
@@ -687,17 +639,7 @@ public static partial class Lcad
             case "CIRCLE": Add(blk, KCircle, vs, false, F(40)); break;
             case "POINT": Add(blk, KPoint, vs); break;
             case "LWPOLYLINE": Add(blk, KPline, vs, closed); break;
-            case "POLYLINE": return Add(blk, KPline, new List<V>(), closed);
-            case "VERTEX":
-                if (pline != null)
-                    AddVer(pline, vs[0]);
-                return pline;
-            case "SEQEND":
-                if (pline != null && pline.Items.Count == 0)
-                    pline.Erased = true;
-                break;
         }
-        return null;
     }
 
     private static string WriteDxf(Obj blk)

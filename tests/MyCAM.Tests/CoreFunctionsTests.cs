@@ -9,7 +9,7 @@ public class CoreFunctionsTests
     [Fact]
     public void RefreshAndFormatNumberWriteWithADotUnderEsAr()
     {
-        CultureInfo saved = CultureInfo.CurrentCulture;
+        CultureInfo saved = CultureInfo.CurrentCulture, savedUI = CultureInfo.CurrentUICulture;
         try
         {
             Functions.Refresh("es-AR", ".");
@@ -23,6 +23,7 @@ public class CoreFunctionsTests
         finally
         {
             CultureInfo.CurrentCulture = saved;
+            CultureInfo.CurrentUICulture = savedUI;
         }
     }
 

@@ -72,6 +72,8 @@ public class ScriptsTests : IDisposable
         script.DoFile(ScriptFile("Processor"));
     }
 
+    /// <summary>The Import's list of cuts, with OpenFileDialog (a WPF dialog) answering with a file and the
+    /// other calls going to the program's methods.</summary>
     private static int ReadWithImport(string file)
     {
         int changes = 0;
@@ -80,7 +82,11 @@ public class ScriptsTests : IDisposable
         try
         {
             Script script = NewScript(new myMethodsListOfCuts());
-            script.Globals["FileName"] = file;
+            Table dialog = new(script);
+            dialog["OpenFileDialog"] = DynValue.NewCallback((_, _) => DynValue.NewString(file));
+            dialog.MetaTable = script.DoString(
+                "local m = myMethods return { __index = function(_, k) return function(_, ...) return m[k](m, ...) end end }").Table;
+            script.Globals["myMethods"] = dialog;
             script.DoFile(ScriptFile("Import"));
         }
         finally

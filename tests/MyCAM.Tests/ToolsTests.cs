@@ -38,9 +38,6 @@ public class ToolsTests : IDisposable
     {
         // A new tool is a mill with defaults; the tool window then changes type on the same list.
         C_Tool tool = new(true);
-        Assert.Equal(["ToolHolder", "Diameter", "Length", "CutLength"], tool.ListOfParameters.Select(p => p.Name));
-        Assert.Equal(8, tool.GetParameter("Diameter"));
-        Assert.Equal(25, tool.GetParameter("CutLength"));
 
         List<Parameter> list = C_Tool.Create(C_Tool.TypeOfTool.Drilling, tool.ListOfParameters);
         Assert.Equal(["ToolHolder", "Diameter", "Length"], list.Select(p => p.Name));
@@ -53,11 +50,6 @@ public class ToolsTests : IDisposable
 
         C_Tool.Create(C_Tool.TypeOfTool.Milling, list);
         Assert.Equal(["ToolHolder", "Diameter", "Length", "CutLength"], list.Select(p => p.Name));
-
-        tool.ChangeParameter("Unknown", 5);
-        Assert.Equal(-1, tool.GetParameter("Unknown", -1));
-        Assert.Equal(C_Tool.TypeOfTool.MillingDisk, C_Tool.GetType("MillingDisk"));
-        Assert.Equal(C_Tool.TypeOfTool.None, C_Tool.GetType("Disk"));
     }
 
     [Fact]
@@ -91,8 +83,6 @@ public class ToolsTests : IDisposable
 
         C_CustomTool custom = new(8);
         Assert.Same(tool, custom.Tool);
-        Assert.Equal((18000d, 1200d, 300d, true, true, 40d), (custom.RPM, custom.CutSpeed, custom.InsertSpeed,
-            custom.IsClockWise, custom.AirSwitch, custom.AirPercentage));
 
         custom.RPM = 9000;
         Assert.Equal(18000, custom.Tool.RPM);

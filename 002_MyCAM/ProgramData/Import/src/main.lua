@@ -3,8 +3,7 @@
 -- fields do not fit (empty lines, headers) are skipped.
 -- List of cuts (the program sets ListOfBars and myMethods): the file the user chooses holds
 --   bar;profile;bar length;cut code;cut length;angle left;angle right[;quantity]
--- (a global FileName, when set, is read instead of asking). Lines with the same bar number go
--- into the same new bar; quantity (default 1) repeats the cut.
+-- Lines with the same bar number go into the same new bar; quantity (default 1) repeats the cut.
 -- Milling (Open file, then Read code: the program sets FileName, Code, LeftView and myMethods):
 -- of the lines whose first field is Code, it reads
 --   code;profile;width;height;length[;thickness]
@@ -26,7 +25,7 @@ local function Num(text, default)
 end
 
 local function ReadListOfCuts()
-    local path = FileName or myMethods:OpenFileDialog()
+    local path = myMethods:OpenFileDialog()
     if path == nil or path == "" then
         return
     end
