@@ -86,17 +86,30 @@ namespace cadex
     public class ModelData_Assembly : ModelData_SceneGraphElement
     {
         internal readonly List<ModelData_SceneGraphElement> myInstances = new List<ModelData_SceneGraphElement>();
+        private readonly List<ModelData_Transformation> myTransformations = new List<ModelData_Transformation>();
 
         public void AddInstance(ModelData_SceneGraphElement theElement)
         {
+            AddInstance(theElement, new ModelData_Transformation());
+        }
+
+        /// <summary>
+        /// The instance is placed by the transformation, which is copied.
+        /// </summary>
+        public void AddInstance(ModelData_SceneGraphElement theElement, ModelData_Transformation theTransformation)
+        {
             myInstances.Add(theElement);
+            myTransformations.Add(theTransformation.Copy());
         }
 
         internal override void AddToBox(ModelData_Box theBox)
         {
-            foreach (ModelData_SceneGraphElement anInstance in myInstances)
+            for (int i = 0; i < myInstances.Count; i++)
             {
-                anInstance.AddToBox(theBox);
+                ModelData_Box anInstanceBox = new ModelData_Box();
+                myInstances[i].AddToBox(anInstanceBox);
+                anInstanceBox.Transform(myTransformations[i]);
+                anInstanceBox.AddTranslated(theBox, new ModelData_Vector(0, 0, 0));
             }
         }
     }

@@ -4,12 +4,20 @@ using Xunit;
 
 namespace MyCAM.Tests;
 
+/// <summary>
+/// Refresh sets the culture of every thread: no other test runs meanwhile.
+/// </summary>
+[CollectionDefinition("Culture", DisableParallelization = true)]
+public class CultureCollection;
+
+[Collection("Culture")]
 public class CoreFunctionsTests
 {
     [Fact]
     public void RefreshAndFormatNumberWriteWithADotUnderEsAr()
     {
         CultureInfo saved = CultureInfo.CurrentCulture, savedUI = CultureInfo.CurrentUICulture;
+        CultureInfo? savedDefault = CultureInfo.DefaultThreadCurrentCulture, savedDefaultUI = CultureInfo.DefaultThreadCurrentUICulture;
         try
         {
             Functions.Refresh("es-AR", ".");
@@ -19,11 +27,30 @@ public class CoreFunctionsTests
             Assert.Equal("0.25", 0.25.ToString());
             Assert.Equal("03.50", Functions.FormatNumber(3.5, 2, 2));
             Assert.Equal("7", Functions.FormatNumber(7, 1, 0));
+
+            // The main window calls Refresh in its async Loaded handler, whose own culture change
+            // is undone when it first awaits; the UI thread then parses with the default culture.
+            static async Task Loaded()
+            {
+                Functions.Refresh("es-AR", ".");
+                await Task.Yield();
+            }
+            string name = "";
+            Thread thread = new(() =>
+            {
+                _ = Loaded();
+                name = CultureInfo.CurrentCulture.Name;
+            });
+            thread.UnsafeStart();
+            thread.Join();
+            Assert.Equal("es-AR", name);
         }
         finally
         {
             CultureInfo.CurrentCulture = saved;
             CultureInfo.CurrentUICulture = savedUI;
+            CultureInfo.DefaultThreadCurrentCulture = savedDefault;
+            CultureInfo.DefaultThreadCurrentUICulture = savedDefaultUI;
         }
     }
 

@@ -180,6 +180,18 @@ public class CutListTests : IDisposable
     }
 
     [Fact]
+    public void SelectUpAndDownSkipBarsWithNoCuts()
+    {
+        C_Bar[] b = Bars([1, 2], [], [3]);
+
+        Select(b[2], 0);
+        C_ListOfCuts.SelectUp();
+        AssertSelected(b[0], 0);
+        C_ListOfCuts.SelectDown();
+        AssertSelected(b[2], 0);
+    }
+
+    [Fact]
     public void ChangeSelectionWithoutABarPicksTheBarHoldingTheCut()
     {
         C_Bar[] b = Bars([1], [2, 3]);

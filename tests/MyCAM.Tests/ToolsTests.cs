@@ -1,5 +1,6 @@
 using MyCAM.Classes;
 using MyCAM.Draw.Preforms;
+using MyCAM.Draw.Spindle;
 using MyCAM.Tools;
 using Xunit;
 
@@ -70,6 +71,17 @@ public class ToolsTests : IDisposable
         Assert.Equal([1, 2], Ids(C_Preform.TypeOfPreform.Rectangle, ("Width", 12), ("Height", 10)));
         Assert.Equal([4], Ids(C_Preform.TypeOfPreform.SideMilling, ("Depth", 30)));
         Assert.Equal([1, 2], Ids(C_Preform.TypeOfPreform.Imported));
+    }
+
+    [Fact]
+    public void AMillsBoxReachesFromItsCutToTheTopOfItsShank()
+    {
+        C_Tool tool = Tool(1, C_Tool.TypeOfTool.Milling, "Length", 50);
+        tool.ChangeParameter("CutLength", 20);
+
+        C_SpindleTool spindleTool = new(new cadex.ModelPrs_SceneNode(), tool);
+
+        Assert.Equal(50, spindleTool.myBox.ZRange(), 6);
     }
 
     [Fact]

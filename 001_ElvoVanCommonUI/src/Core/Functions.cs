@@ -28,8 +28,9 @@ public static class Functions
     }
 
     /// <summary>
-    /// Sets the current thread's culture, with the given decimal separator, for parsing and
-    /// formatting numbers.
+    /// Sets the culture, with the given decimal separator, for parsing and formatting numbers: on
+    /// the current thread and as the default of every thread, which a thread falls back to once
+    /// an async caller's own change is undone.
     /// </summary>
     public static void Refresh(string culture, string decimalSeparator)
     {
@@ -37,6 +38,8 @@ public static class Functions
         cultureInfo.NumberFormat.NumberDecimalSeparator = decimalSeparator;
         Thread.CurrentThread.CurrentCulture = cultureInfo;
         Thread.CurrentThread.CurrentUICulture = cultureInfo;
+        CultureInfo.DefaultThreadCurrentCulture = cultureInfo;
+        CultureInfo.DefaultThreadCurrentUICulture = cultureInfo;
     }
 
     public static string FormatNumber(double value, int integerPlace, int decimalPlace)

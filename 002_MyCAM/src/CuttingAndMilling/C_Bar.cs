@@ -336,7 +336,7 @@ namespace MyCAM.CuttingAndMilling
                         int index = group.ListOfCuts.IndexOf(SelectedCut!);
                         C_Cut item;
                         // This test also sends the last valid index to [^1], which is the same
-                        // cut. It throws when the bar above has no cuts.
+                        // cut. Bars with no cuts are skipped, so the bar above has one.
                         if (index < previous_group.ListOfCuts.Count - 1)
                         {
                             item = previous_group.ListOfCuts[index];
@@ -348,7 +348,7 @@ namespace MyCAM.CuttingAndMilling
                         ChangeSelection(item, previous_group);
                         break;
                     }
-                    previous_group = group;
+                    if (group.ListOfCuts.Count > 0) previous_group = group;
                 }
             }
             else
@@ -369,10 +369,10 @@ namespace MyCAM.CuttingAndMilling
                         index = group.ListOfCuts.IndexOf(SelectedCut!);
                         isSelectedPreviously = true;
                     }
-                    else if (isSelectedPreviously)
+                    else if (isSelectedPreviously && group.ListOfCuts.Count > 0)
                     {
                         C_Cut item;
-                        // Same column logic going down. It throws on a bar with no cuts.
+                        // Same column logic going down; bars with no cuts are skipped.
                         if (index < group.ListOfCuts.Count - 1)
                         {
                             item = group.ListOfCuts[index];

@@ -300,12 +300,17 @@ namespace MyCAM.CuttingAndMilling
                     case Key.S:
                         {
                             C_ListOfCuts.Save();
+                            // Save may open a dialog that takes the Ctrl key-up, as Open does.
+                            IsRightCtrlPressed = false;
+                            IsLeftCtrlPressed = false;
                         }
                         break;
 
                     case Key.O:
                         {
                             C_ListOfCuts.Open();
+                            IsRightCtrlPressed = false;
+                            IsLeftCtrlPressed = false;
                         }
                         break;
 
@@ -345,6 +350,8 @@ namespace MyCAM.CuttingAndMilling
                                     C_ListOfCuts.Remove(C_ListOfCuts.SelectedBar);
                                     C_ListOfCuts.SelectionNull();
                                 }
+                                IsRightCtrlPressed = false;
+                                IsLeftCtrlPressed = false;
                             }
                         }
                         break;

@@ -325,9 +325,9 @@ namespace MyCAM.MyCAD
                     Lcad.EntOffset(hEnt, ToolRadius);
                 }
             }
-            // This restores the polyline direction only when property 5308 is false. It reads the
-            // already-reversed entity, so the second reversal does not depend on IsClockwise.
-            if (!Lcad.PropGetBool(hEnt, 5308))
+            // This undoes the reversal of a counter-clockwise pass, so the polyline keeps its own
+            // direction for later passes and output.
+            if (!IsClockwise)
             {
                 Lcad.PlineReverse(hEnt);
             }

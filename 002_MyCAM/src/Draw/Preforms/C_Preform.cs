@@ -949,6 +949,7 @@ public class C_Preform : C_Draw {
       myDrawing.Process(ToolRadius, IsClockWise, GetParameter("Angle", 0));
 
       ModelData_Wire mainwire = null;
+      List<ModelData_Edge> retrace = new();
       foreach (C_Entity Ent in myDrawing.ListOfEntities) {
         ModelData_Edge Edge = EntityToEdge(Ent);
 
@@ -958,12 +959,15 @@ public class C_Preform : C_Draw {
           } else {
             mainwire.Append(Edge);
           }
-          // Open drawings append every edge again in reverse right after it, which closes the wire
-          // by retracing it so the face can still be built.
+          // Open drawings append every edge again in reverse after the last one, last edge first,
+          // which closes the wire by retracing it so the face can still be built.
           if (myDrawing.IsClosed == false) {
-            mainwire.Append(ModelData_Edge.Cast(Edge.Reversed()));
+            retrace.Insert(0, ModelData_Edge.Cast(Edge.Reversed()));
           }
         }
+      }
+      foreach (ModelData_Edge Edge in retrace) {
+        mainwire.Append(Edge);
       }
       // CREATION
       ModelData_Plane pl = new ModelData_Plane(new ModelData_Axis3Placement(new ModelData_Point(0, 0, 0), ModelData_Direction.ZDir(), ModelData_Direction.YDir()));
@@ -1080,9 +1084,9 @@ public class C_Preform : C_Draw {
       double Width = list.FirstOrDefault(x => x.Name == "Width").Value;
       double Height = list.FirstOrDefault(x => x.Name == "Height").Value;
       // This is the same chord as in ProcessSideMilling. The chord must fit in Height, otherwise
-      // the path length would go negative.
+      // the path length would go negative. A Width over the cutter's diameter gives no chord (NaN).
       double catetto = Math.Sqrt(Math.Pow(Rotate, 2) - Math.Pow(Rotate - Width, 2)) * 2;
-      if (catetto > Height) {
+      if (double.IsNaN(catetto) || catetto > Height) {
         C_States.Add(C_States.TypeState.ParametersWasWrong, ElvoVan.Translations.Languages.GetTranslation("The calculation was wrong please make [L1] higher o [L2] lower"));
         return false;
       }

@@ -140,6 +140,11 @@ namespace MyCAM.Draw.Spindle
                 // built next.
                 transform.SetTranslationPart(0, 0, CutLength);
                 node.SetTransformation(transform);
+                // The model holds the shank with the same lift, so the bounding box covers it too.
+                cadex.ModelData_Assembly shank = new cadex.ModelData_Assembly();
+                shank.AddInstance(part, transform);
+                myModel = new cadex.ModelData_Model();
+                myModel.AddRoot(shank);
 
                 if (CutDiameter == -1)
                 {

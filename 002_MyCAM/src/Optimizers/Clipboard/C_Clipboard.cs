@@ -24,9 +24,10 @@ public class C_Clipboard(C_View view)
 
     /// <summary>
     /// These flags stop the action at either end from being applied twice when Forward or Back is
-    /// pressed again at the limit.
+    /// pressed again at the limit. ForwardDone: the newest action is applied; BackDone: the oldest
+    /// action is undone.
     /// </summary>
-    private bool ForwardDone = false;
+    private bool ForwardDone = true;
     private bool BackDone = false;
     #endregion
 
@@ -37,6 +38,10 @@ public class C_Clipboard(C_View view)
         {
             if (Actions.Count > 0)
             {
+                // Back leaves Index on the next action to undo, so the one it undid last is one
+                // step toward the newest, or the oldest itself when BackDone.
+                if (Index > 0 & !BackDone) Index--;
+
                 // At Index 0 the newest action is applied once more only if the last step did not
                 // already apply it.
                 if (Index != 0 | !ForwardDone)
@@ -45,14 +50,9 @@ public class C_Clipboard(C_View view)
                     // preforms again.
                     Actions[Actions.Count - (1 + Index)].Set(myView, false);
 
-                    if (Index == Actions.Count - 1)
-                        ForwardDone = true;
-                    else
-                        ForwardDone = false;
+                    ForwardDone = Index == 0;
+                    BackDone = false;
                 }
-
-                // Moves toward the newest action without going below 0.
-                if (Index > 0) Index--;
             }
         }
         catch (Exception ex)
@@ -72,10 +72,8 @@ public class C_Clipboard(C_View view)
                 {
                     Actions[Actions.Count - (1 + Index)].Set(myView, true);
 
-                    if (Index == 0)
-                        BackDone = true;
-                    else
-                        BackDone = false;
+                    BackDone = Index == Actions.Count - 1;
+                    ForwardDone = false;
                 }
 
                 // Moves toward the oldest action without passing the end of the list.
@@ -93,42 +91,50 @@ public class C_Clipboard(C_View view)
         Actions.Add(new(Current, Before));
         // Every new action resets Index to the newest, but earlier entries are kept, not cut off.
         Index = 0;
+        ForwardDone = true;
     }
 
     public void Add(List<C_Preform> List, List<C_Preform> List2)
     {
         Actions.Add(new(List, List2));
         Index = 0;
+        ForwardDone = true;
     }
 
     public void Add(C_Profile Current, bool ismirror, double angle, double length)
     {
         Actions.Add(new(Current, ismirror, angle, length));
         Index = 0;
+        ForwardDone = true;
     }
 
     public void Add(C_Profile Current, double width, double height, double thickness, double angle, double length)
     {
         Actions.Add(new(Current, width, height, thickness, angle, length));
         Index = 0;
+        ForwardDone = true;
     }
 
     public void Add(List<double> clamppositions)
     {
         Actions.Add(new(clamppositions));
         Index = 0;
+        ForwardDone = true;
     }
 
     public void Add(List<C_Preform> preforms)
     {
         Actions.Add(new(preforms));
         Index = 0;
+        ForwardDone = true;
     }
 
     public void Clear()
     {
         Actions.Clear();
         Index = 0;
+        ForwardDone = true;
+        BackDone = false;
     }
     #endregion
 }

@@ -205,8 +205,13 @@ namespace MyCAM.Optimizers.ProjectMacros
                             if (myGrid.FindName(item.Name) is TextBox number)
                             {
                                 // Parsed with the current culture, so the decimal separator must
-                                // match it.
-                                item.Value = Convert.ToDouble(number.Text);
+                                // match it. A box that holds no number keeps the window open.
+                                if (!double.TryParse(number.Text, out double value))
+                                {
+                                    C_States.Add(C_States.TypeState.ParametersWasWrong, item.Name);
+                                    return;
+                                }
+                                item.Value = value;
                             }
                         }
                         else
