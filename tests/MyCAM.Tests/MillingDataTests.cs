@@ -100,6 +100,10 @@ public class MillingDataTests
         sort.Move(c, 9);
         Assert.Equal([a, b, c], sort.SortedPreforms);
         Assert.Equal([0, 1, 2], sort.SortedPreforms.Select(x => x.Index));
+
+        // A preform that is not in the list moves nowhere.
+        sort.Down(Hole(4));
+        Assert.Equal([a, b, c], sort.SortedPreforms);
     }
 
     [Fact]

@@ -62,7 +62,7 @@ public class NoGraphicsTests
         Assert.DoesNotContain(data.ListOfPreforms, x => x.Index == 2);
         Assert.Equal(2, data.ListOfPreforms.Count);
 
-        Assert.Throws<InvalidOperationException>(() => data.GetPreformById(9));
+        Assert.Null(data.GetPreformById(9));
     }
 
     [Fact]
@@ -126,5 +126,9 @@ public class NoGraphicsTests
         // Only a group carries its children over.
         group.Type = C_Preform.TypeOfPreform.Rectangle;
         Assert.Empty(group.Clone().ListOfPreforms);
+
+        // A preform without a tool gives a copy without one.
+        group.myTool = null;
+        Assert.Null(group.Clone().myTool);
     }
 }

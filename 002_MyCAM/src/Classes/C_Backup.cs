@@ -140,10 +140,13 @@ namespace MyCAM.Classes
 
             try
             {
-                // OpenFile checks the file can be opened for reading; the stream it returns is not
-                // kept here.
-                if ((bool)oDialog.ShowDialog() && oDialog.OpenFile() != null)
+                // OpenFile checks the file can be opened for reading; the stream it returns is
+                // closed here.
+                if ((bool)oDialog.ShowDialog() && oDialog.OpenFile() is Stream stream)
+                {
+                    stream.Dispose();
                     return oDialog.FileName;
+                }
             }
             catch (Exception e)
             {

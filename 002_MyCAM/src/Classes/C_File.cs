@@ -9,6 +9,7 @@ namespace MyCAM.Classes
         private static View.C_View myView;
         private static string myPath;
         private static bool ShowMsg;
+        private static bool InsertProject;
 
         /// <summary>
         /// Saves the current project to path on a background worker. The cutting format is written
@@ -19,8 +20,8 @@ namespace MyCAM.Classes
         {
             if (C_Program.LicenseActivated)
             {
-                // The worker reads these statics rather than arguments, so they hold the values of
-                // the most recent call.
+                // The worker gets the path as its argument; ShowMsg is read from the static, so it
+                // holds the value of the most recent call.
                 myPath = path;
                 ShowMsg = showmsg;
 
@@ -36,7 +37,7 @@ namespace MyCAM.Classes
 
                 // The title and settings below are updated while the worker is still writing. They
                 // name the file even if the write later fails.
-                myWorker.RunWorkerAsync();
+                myWorker.RunWorkerAsync(path);
 
                 System.Windows.Application.Current.MainWindow.Title = "MyCAM - " + System.IO.Path.GetFileName(myPath);
                 Settings.C_AppSettings.Current.LastProject = path;
@@ -53,6 +54,7 @@ namespace MyCAM.Classes
         /// </summary>
         private static void MySaveWorker_CuttingAndMilling_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            string myPath = (string)e.Argument!;
             try
             {
                 C_Program.Refresh();
@@ -259,6 +261,7 @@ namespace MyCAM.Classes
         /// </summary>
         private static void MySaveWorker_OnlyMilling_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            string myPath = (string)e.Argument!;
             try
             {
                 C_Program.Refresh();
@@ -768,9 +771,10 @@ namespace MyCAM.Classes
         {
             if (C_Program.LicenseActivated)
             {
-                // The worker reads the path from this static field rather than from an argument. A
-                // later Open or Save replaces the value.
+                // The worker gets the path as its argument, as a later Open or Save replaces this
+                // static field.
                 myPath = path;
+                InsertProject = insertProject;
 
                     // An insert keeps what the views already hold.
                     if (!insertProject) W_MainWindow.LeftView.Clear();
@@ -812,7 +816,7 @@ namespace MyCAM.Classes
                     if(!insertProject) W_MainWindow.LeftView.myMillingData.IsOpenedFromListOfCuts = false;
                 }
 
-                myWorker.RunWorkerAsync();
+                myWorker.RunWorkerAsync(path);
             }
             else C_States.Add(C_States.TypeState.NeedToActivateLicense);
         }
@@ -824,19 +828,22 @@ namespace MyCAM.Classes
         /// </summary>
         private static void MyOpenWorker_CuttingAndMilling_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            string myPath = (string)e.Argument!;
             try
             {
                 C_Program.Refresh();
 
-                System.Xml.XmlTextReader MyTxtReader = new System.Xml.XmlTextReader(myPath);
+                using System.Xml.XmlTextReader MyTxtReader = new System.Xml.XmlTextReader(myPath);
                 MyTxtReader.DtdProcessing = System.Xml.DtdProcessing.Ignore;
                 MyTxtReader.XmlResolver = null;
 
                 CuttingAndMilling.NoGraphics.NG_Preform Pref = null;
+                // The last Preform or SubPreform read: Tool and Layer elements attach to it.
+                CuttingAndMilling.NoGraphics.NG_Preform Target = null;
 
                 // The old bars are dropped before reading, so the list holds only this file's
-                // bars. This happens even when the project is inserted.
-                CuttingAndMilling.C_ListOfCuts.ListOfBars.Clear();
+                // bars, unless the project is inserted.
+                if (!InsertProject) CuttingAndMilling.C_ListOfCuts.ListOfBars.Clear();
                 C_Program.Refresh();
 
                 CuttingAndMilling.C_Bar Bar = null;
@@ -1033,6 +1040,7 @@ namespace MyCAM.Classes
                                 }
 
                                 Cut.myMillingData.ListOfPreforms.Add(Pref);
+                                Target = Pref;
                                 break;
 
                             case "SubPreform":
@@ -1078,12 +1086,12 @@ namespace MyCAM.Classes
                                 }
 
                                 Pref.ListOfPreforms.Add(SubPref);
+                                Target = SubPref;
                                 break;
                             }
 
-                            // YRef, ZRef, Tool and Layer attach to the last Preform element. A
-                            // SubPreform does not change that target here. A sub-preform's Tool
-                            // and Layer elements therefore land on its parent group preform.
+                            // YRef and ZRef attach to the last Preform element, Tool and Layer to
+                            // the last Preform or SubPreform, so a sub-preform keeps its own.
                             case "YRef":
                             {
                                 CuttingAndMilling.NoGraphics.NG_Reference YRef = new CuttingAndMilling.NoGraphics.NG_Reference();
@@ -1155,7 +1163,7 @@ namespace MyCAM.Classes
                                     }
                                 }
 
-                                Pref.myTool = myTool;
+                                Target.myTool = myTool;
                                 break;
                             }
 
@@ -1187,7 +1195,7 @@ namespace MyCAM.Classes
                                     }
                                 }
 
-                                Pref.ListOfLayers.Add(new CuttingAndMilling.NoGraphics.NG_Layer(Depth, Distance, Steps));
+                                Target.ListOfLayers.Add(new CuttingAndMilling.NoGraphics.NG_Layer(Depth, Distance, Steps));
                                 break;
                             }
 
@@ -1221,13 +1229,14 @@ namespace MyCAM.Classes
         /// </summary>
         private static void MyOpenWorker_OnlyMilling_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
+            string myPath = (string)e.Argument!;
             try
             {
                 C_Program.Refresh();
 
                 // DTDs are ignored and no resolver is set, so loading never fetches external
                 // entities or files named in the document.
-                System.Xml.XmlTextReader MyTxtReader = new System.Xml.XmlTextReader(myPath);
+                using System.Xml.XmlTextReader MyTxtReader = new System.Xml.XmlTextReader(myPath);
                 MyTxtReader.DtdProcessing = System.Xml.DtdProcessing.Ignore;
                 MyTxtReader.XmlResolver = null;
 
@@ -1877,8 +1886,11 @@ namespace MyCAM.Classes
                 {
                     // Opening the file here checks that it can be read before its name is
                     // returned.
-                    if (OpenFile.OpenFile() != null)
+                    if (OpenFile.OpenFile() is System.IO.Stream stream)
+                    {
+                        stream.Dispose();
                         return OpenFile.FileName;
+                    }
                 }
             }
             catch (Exception ex)

@@ -78,8 +78,8 @@ namespace MyCAM.CodeEditor
         }
 
         /// <summary>
-        /// Only .lua and .json have definitions; any other extension leaves resource empty, the
-        /// lookup returns null and the previous highlighting stays.
+        /// Only .lua and .json have definitions; any other extension returns before the lookup and
+        /// the previous highlighting stays.
         /// </summary>
         private void SetSyntax(string extension)
         {
@@ -94,6 +94,8 @@ namespace MyCAM.CodeEditor
                 case ".json":
                     resource = "MyCAM.CodeEditor.Json.xshd";
                     break;
+                default:
+                    return;
             }
 
             var assembly = Assembly.GetExecutingAssembly();

@@ -39,8 +39,8 @@ namespace MyCAM.DrawW
             {
                 try
                 {
-                    // Conversion uses the current culture, so the decimal separator accepted
-                    // depends on system settings. Quantity is parsed as a double even though its
+                    // Conversion uses the current culture, which C_Program.Refresh sets with a
+                    // point as decimal separator. Quantity is parsed as a double even though its
                     // box accepts digits only.
                     Distance = Convert.ToDouble(T_Distance.Text);
                     Quantity = Convert.ToDouble(T_Quantity.Text);

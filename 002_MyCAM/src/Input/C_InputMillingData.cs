@@ -157,8 +157,11 @@ namespace MyCAM.Input
                 {
                     // OpenFile opens the file for reading, so a file that exists but cannot be
                     // read throws and is reported below.
-                    if (sfdOpenFile.OpenFile() != null)
+                    if (sfdOpenFile.OpenFile() is System.IO.Stream stream)
+                    {
+                        stream.Dispose();
                         return sfdOpenFile.FileName;
+                    }
                 }
             }
             catch (Exception e)
@@ -209,8 +212,11 @@ namespace MyCAM.Input
             {
                 if (sfdOpenFile.ShowDialog() == true)
                 {
-                    if (sfdOpenFile.OpenFile() != null)
+                    if (sfdOpenFile.OpenFile() is System.IO.Stream stream)
+                    {
+                        stream.Dispose();
                         return sfdOpenFile.FileName;
+                    }
                 }
             }
             catch (Exception e)

@@ -78,9 +78,9 @@ namespace MyCAM.Output
         }
 
         /// <summary>
-        /// Every running process whose name starts with the file name without extension is killed
-        /// first, including unrelated processes that share that prefix. Process.Start on a
-        /// non-executable path depends on .NET's default UseShellExecute = false.
+        /// Every running process named as the file without extension is killed first; one that
+        /// has exited meanwhile or may not be ended is left. Process.Start on a non-executable
+        /// path depends on .NET's default UseShellExecute = false.
         /// </summary>
         public void StartProcess(string filename)
         {
@@ -88,9 +88,9 @@ namespace MyCAM.Output
             {
                 foreach (Process MyP in Process.GetProcesses())
                 {
-                    if (MyP.ProcessName.StartsWith(Path.GetFileNameWithoutExtension(filename)))
+                    if (MyP.ProcessName == Path.GetFileNameWithoutExtension(filename))
                     {
-                        MyP.Kill();
+                        try { MyP.Kill(); } catch (Exception) { }
                     }
                 }
                 Process.Start(filename);

@@ -563,15 +563,17 @@ namespace MyCAM.Project
                 }
                 catch (Exception e)
                 {
-                    // An error is logged and the task still returns true, so only the clamps
-                    // gathered before it are reported.
+                    // An error is logged and the check fails; the clamps marked before it are
+                    // reset, so a later run starts clean.
                     C_States.Add(C_States.TypeState.SomethingWentWrong, C_States.Exception(e.Message));
+                    foreach (var Clamp in ListOfClamps) Clamp.WillCollisioned = false;
+                    return false;
                 }
                 return true;
             });
 
             Task.Start();
-            await Task;
+            if (!await Task) return false;
 
             if (Message != string.Empty)
             {

@@ -88,7 +88,8 @@ namespace MyCAM.Project
         public void Down(C_Preform Preform)
         {
             int indexOldPosition = SortedPreforms.IndexOf(Preform);
-            if (indexOldPosition < SortedPreforms.Count - 1)
+            // An absent preform (-1) and the last item do not move down.
+            if (indexOldPosition >= 0 && indexOldPosition < SortedPreforms.Count - 1)
             {
                 SortedPreforms.RemoveAt(indexOldPosition);
                 SortedPreforms.Insert(indexOldPosition + 1, Preform);

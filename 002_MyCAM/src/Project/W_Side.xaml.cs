@@ -1,4 +1,3 @@
-using cadex;
 using MyCAM.Classes;
 using MyCAM.Draw;
 using MyCAM.Draw.Clamp;
@@ -466,7 +465,7 @@ namespace MyCAM.Project
                     List<C_Preform> sub = new List<C_Preform>();
                     foreach (C_Preform Preorma_aux in Preform.ListOfPreforms)
                     {
-                        C_Preform P_aux = Preorma_aux.Clone(new ModelPrs_SceneNode(), C_MachineSettings.Current.LengthTable - Preform.GetParameter("X", 0.0), -9999, -9999, -9999);
+                        C_Preform P_aux = Preorma_aux.Clone(DoubleView.myRoot, C_MachineSettings.Current.LengthTable - Preorma_aux.GetParameter("X", 0.0), -9999, -9999, -9999);
                         P_aux.IsRightSide = false;
                         P_aux.Refresh();
                         sub.Add(P_aux);

@@ -73,8 +73,7 @@ namespace MyCAM.Settings
                     if (IsSynchronized)
                     {
                         File.WriteAllText(ExternalPath, json);
-                        // Re-enabled only after a successful external write; if that write throws,
-                        // the catch leaves the watcher paused.
+                        // Re-enabled after the external write, or in the catch when a write fails.
                         if (Watcher != null) Watcher.EnableRaisingEvents = true;
                     }
 
@@ -83,6 +82,7 @@ namespace MyCAM.Settings
                 }
                 catch (Exception ex)
                 {
+                    if (IsSynchronized && Watcher != null) Watcher.EnableRaisingEvents = true;
                     C_States.Add(C_States.TypeState.ErrorSaving, C_States.FileError(FileName, ex.Message));
                     return false;
                 }
@@ -126,11 +126,12 @@ namespace MyCAM.Settings
                 }
             });
             Task.Start(); await Task;
-            // The watcher resumes and the notice is shown even when the load failed.
+            // The watcher resumes even when the load failed; the notice is shown only when it
+            // succeeded.
             if (IsSynchronized && fileChanged)
             {
                 if (Watcher != null) Watcher.EnableRaisingEvents = true;
-                C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (Task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         public static void ToScript(Script Script)

@@ -80,8 +80,7 @@ namespace MyCAM.Settings
                     if (IsSynchronized)
                     {
                         File.WriteAllText(ExternalPath, json);
-                        // Stays paused when the external write throws, because the catch does not
-                        // re-enable it.
+                        // Re-enabled after the external write, or in the catch when a write fails.
                         if (Watcher != null) Watcher.EnableRaisingEvents = true;
                     }
 
@@ -90,6 +89,7 @@ namespace MyCAM.Settings
                 }
                 catch (Exception ex)
                 {
+                    if (IsSynchronized && Watcher != null) Watcher.EnableRaisingEvents = true;
                     C_States.Add(C_States.TypeState.ErrorSaving, C_States.FileError(FileName, ex.Message));
                     return false;
                 }
@@ -133,12 +133,12 @@ namespace MyCAM.Settings
                 }
             });
             Task.Start(); await Task;
-            // The watcher resumes and the change notice is posted whether or not the load
-            // succeeded.
+            // The watcher resumes whether or not the load succeeded; the change notice is posted
+            // only when it did.
             if (IsSynchronized && fileChanged)
             {
                 if (Watcher != null) Watcher.EnableRaisingEvents = true;
-                C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (Task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         public static void ToScript(Script Script)

@@ -64,7 +64,7 @@ namespace MyCAM.Settings
                     if (IsSynchronized)
                     {
                         File.WriteAllText(ExternalPath, json);
-                        // Only re-enabled after the external write succeeds.
+                        // Re-enabled after the external write, or in the catch when a write fails.
                         if (Watcher != null) Watcher.EnableRaisingEvents = true;
                     }
 
@@ -73,6 +73,7 @@ namespace MyCAM.Settings
                 }
                 catch (Exception ex)
                 {
+                    if (IsSynchronized && Watcher != null) Watcher.EnableRaisingEvents = true;
                     C_States.Add(C_States.TypeState.ErrorSaving, C_States.FileError(FileName, ex.Message));
                     return false;
                 }
@@ -119,7 +120,7 @@ namespace MyCAM.Settings
             if (IsSynchronized && fileChanged)
             {
                 if (Watcher != null) Watcher.EnableRaisingEvents = true;
-                C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (Task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         public static void ToScript(Script Script)

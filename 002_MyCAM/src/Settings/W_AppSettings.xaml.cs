@@ -65,8 +65,13 @@ namespace MyCAM.Settings
 
             C_AppSettings.Current.AutomaticSave = (bool)this.CheckAutomaticSave.IsChecked;
             // The key filter lets only digit and Tab keys through, so typed text is a whole number
-            // of minutes.
-            C_AppSettings.Current.SaveEveryMinutes = Convert.ToInt32(this.T_SaveEvery.Text);
+            // of minutes; an empty box or one too large for a number keeps the window open.
+            if (!int.TryParse(this.T_SaveEvery.Text, out int minutes))
+            {
+                Classes.C_States.Add(Classes.C_States.TypeState.ParametersWasWrong, this.L_SaveEvery.Content.ToString());
+                return;
+            }
+            C_AppSettings.Current.SaveEveryMinutes = minutes;
 
             // Current already holds the new values here, even if Save then fails.
             var result = await C_AppSettings.Save(true, true);

@@ -99,8 +99,8 @@ namespace MyCAM.Tools
                     string json = JsonSerializer.Serialize(_listoftools, option);
                     if (filename == "-")
                     {
-                        // The local file is written first; if the external write then throws, the
-                        // watcher stays paused and the catch reports the error.
+                        // The local file is written first; if a write throws, the catch resumes the
+                        // watcher and reports the error.
                         File.WriteAllText(FileName, json);
                         if (IsSynchronized)
                         {
@@ -125,6 +125,8 @@ namespace MyCAM.Tools
                 }
                 catch (Exception ex)
                 {
+                    if (IsSynchronized & filename == "-" & Watcher != null)
+                        Watcher.EnableRaisingEvents = true;
                     Classes.C_States.Add(Classes.C_States.TypeState.ErrorSaving, Classes.C_States.Exception(ex.Message));
                     return false;
                 }
@@ -148,9 +150,6 @@ namespace MyCAM.Tools
                 try
                 {
                     Classes.C_Program.Refresh();
-                    // The list is cleared before reading, so a failed read leaves an empty library
-                    // rather than the old one.
-                    _listoftools.Clear();
                     string json = null;
                     if (filename == "-")
                     {
@@ -174,8 +173,11 @@ namespace MyCAM.Tools
                     };
                     option.Converters.Add(new JsonStringEnumConverter<C_Tool.TypeOfTool>());
                     // A JSON "null" document yields an empty list instead of null, so ListOfTools
-                    // is never null.
-                    _listoftools = JsonSerializer.Deserialize<List<C_Tool>>(json, option) ?? new List<C_Tool>();
+                    // is never null. The list is cleared only once the file is read, so a failed
+                    // read keeps the old library.
+                    List<C_Tool> read = JsonSerializer.Deserialize<List<C_Tool>>(json, option) ?? new List<C_Tool>();
+                    _listoftools.Clear();
+                    _listoftools = read;
                     return true;
                 }
                 catch (Exception ex)
@@ -187,7 +189,7 @@ namespace MyCAM.Tools
             Task.Start();
             await Task;
             // An imported file is saved back to the default location so the import persists.
-            if (filename != "-")
+            if (filename != "-" && Task.Result)
             {
                 Save(true, "-");
             }
@@ -196,7 +198,7 @@ namespace MyCAM.Tools
             {
                 if (Watcher != null)
                     Watcher.EnableRaisingEvents = true;
-                Classes.C_States.Add(Classes.C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (Task.Result) Classes.C_States.Add(Classes.C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         /// <summary>

@@ -121,8 +121,9 @@ namespace MyCAM.Tools
             {
                 // OpenFile is called only to confirm the file can be opened for reading. A failure
                 // lands in the catch and produces an error message instead of a path.
-                if (openFileDialog.ShowDialog() == true && openFileDialog.OpenFile() != null)
+                if (openFileDialog.ShowDialog() == true && openFileDialog.OpenFile() is System.IO.Stream stream)
                 {
+                    stream.Dispose();
                     return openFileDialog.FileName;
 
                 }

@@ -190,14 +190,14 @@ namespace MyCAM.View
                {
                    if (File.Exists(filename))
                    {
-                       // This runs on a worker task. The profile is built mirrored for the right
-                       // side, unlike the synchronous OpenProfile, which always passes false.
+                       // This runs on the calling thread, which owns the scene. The profile is built
+                       // mirrored for the right side, unlike OpenProfile, which always passes false.
                        Insert(new C_Profile(myRoot, new C_Drawing(filename), filename.Remove(0, C_Program.PathProfiles.Length + 1), myMillingData.Side == Project.C_MillingData.TypeOfSide.Right), false);
                        return true;
                    }
                    else { C_States.Add(C_States.TypeState.NoProfileFile, filename); return false; }
                });
-            Task.Start();
+            Task.RunSynchronously();
             bool Result = await Task;
             // The window title is reset after the profile load, whether or not the file existed.
             Application.Current.MainWindow.Title = "MyCAM";
@@ -249,7 +249,8 @@ namespace MyCAM.View
                 }
                 else { C_States.Add(C_States.TypeState.NoPreformFile, filename); return false; }
             });
-            Task.Start();
+            // Runs on the calling thread, which owns the scene.
+            Task.RunSynchronously();
             bool Result = await Task;
         }
         public C_Preform ImportPreform(string filename)
@@ -611,13 +612,12 @@ namespace MyCAM.View
                                         Process[] myProcesses = Process.GetProcesses();
                                         foreach (var _Process in myProcesses)
                                         {
-                                            // Every process whose name starts with the
-                                            // executable's file name, without extension, is killed
-                                            // before the program starts again. Other programs
-                                            // sharing that prefix are killed too.
-                                            if (_Process.ProcessName.StartsWith(Path.GetFileNameWithoutExtension(myPath)))
+                                            // Every process named as the executable, without
+                                            // extension, is killed before the program starts
+                                            // again; one that has exited or may not be ended is left.
+                                            if (_Process.ProcessName == Path.GetFileNameWithoutExtension(myPath))
                                             {
-                                                _Process.Kill();
+                                                try { _Process.Kill(); } catch (Exception) { }
                                             }
                                         }
                                         System.Diagnostics.Process.Start(myPath);
@@ -750,7 +750,8 @@ namespace MyCAM.View
                 }
                 catch { return false; }
             });
-            Task.Start();
+            // Runs on the calling thread, which owns the scene and its event handlers.
+            Task.RunSynchronously();
             bool Output = await Task;
         }
         public async void UnGroup(C_Preform Preform = null)
@@ -788,7 +789,7 @@ namespace MyCAM.View
                     return true;
                 }
             });
-            Task.Start();
+            Task.RunSynchronously();
             bool Result = await Task;
         }
         public void AlignX()

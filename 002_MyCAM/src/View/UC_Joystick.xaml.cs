@@ -88,8 +88,8 @@ namespace MyCAM.View
             try
             {
                 // Text is parsed before Move, so empty or malformed input throws here and leaves
-                // the preform where it was. The parse uses the current culture, so the decimal
-                // separator depends on the system settings.
+                // the preform where it was. The parse uses the current culture, which
+                // C_Program.Refresh sets with a point as decimal separator.
                 double dX = Convert.ToDouble(T_X.Text);
                 // On a right-side preform the step's sign flips, so the same button moves the
                 // other way along X. For example, with X at 100 and a step of 5, "<" gives 95, or

@@ -94,6 +94,8 @@ namespace MyCAM.View
             CB_Point.IsEnabled = false;
 
             CheckIsClockWise.IsEnabled = true;
+            CheckStopBefore.IsEnabled = true;
+            CheckStopAfter.IsEnabled = true;
 
             UC_ViewAngle.IsEnabled = false;
             UC_ViewAngle.ClearView();
@@ -705,7 +707,7 @@ namespace MyCAM.View
 
             // Adding 90 degrees turns the move across the angle rather than along it. For example,
             // with Angle 0 and a step of 1, sin(90°)=1 and cos(90°)=0, so AddY=1 and AddZ=0.
-            double Angle = 90 + List.First(x => x.Name == "Angle").Value;
+            double Angle = 90 + (List.FirstOrDefault(x => x.Name == "Angle")?.Value ?? 0);
 
             double AddY = Math.Sin(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_HrzMove.Text);
             double AddZ = Math.Cos(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_HrzMove.Text);
@@ -751,7 +753,7 @@ namespace MyCAM.View
             double Z = List.First(x => x.Name == "Z").Value;
 
             // The same perpendicular step as Left_Click, applied in the opposite direction.
-            double Angle = 90 + List.First(x => x.Name == "Angle").Value;
+            double Angle = 90 + (List.FirstOrDefault(x => x.Name == "Angle")?.Value ?? 0);
 
             double AddY = Math.Sin(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_HrzMove.Text);
             double AddZ = Math.Cos(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_HrzMove.Text);
@@ -795,7 +797,7 @@ namespace MyCAM.View
 
             // Vertical moves follow the angle itself. With Angle 0 and a step of 2, AddY=0 and
             // AddZ=2, and Bottom subtracts them.
-            double Angle = List.First(x => x.Name == "Angle").Value;
+            double Angle = List.FirstOrDefault(x => x.Name == "Angle")?.Value ?? 0;
 
             double AddY = Math.Sin(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_VrtMove.Text);
             double AddZ = Math.Cos(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_VrtMove.Text);
@@ -840,7 +842,7 @@ namespace MyCAM.View
             double Z = List.First(x => x.Name == "Z").Value;
 
             // The opposite of Bottom_Click: the same components are added.
-            double Angle = List.First(x => x.Name == "Angle").Value;
+            double Angle = List.FirstOrDefault(x => x.Name == "Angle")?.Value ?? 0;
 
             double AddY = Math.Sin(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_VrtMove.Text);
             double AddZ = Math.Cos(MyCAM.Classes.C_Calculate.DegreesToRadians(Angle)) * Convert.ToDouble(T_VrtMove.Text);

@@ -172,8 +172,9 @@ public partial class UC_View : UserControl
         {
             // Opening the file here makes an unreadable file fail inside this try block rather
             // than later in the import.
-            if (openFileDlg.ShowDialog() == true && openFileDlg.OpenFile() != null)
+            if (openFileDlg.ShowDialog() == true && openFileDlg.OpenFile() is System.IO.Stream stream)
             {
+                stream.Dispose();
                 return openFileDlg.FileName;
             }
         }
@@ -205,8 +206,9 @@ public partial class UC_View : UserControl
         //
         try
         {
-            if (openFileDlg.ShowDialog() == true && openFileDlg.OpenFile() != null)
+            if (openFileDlg.ShowDialog() == true && openFileDlg.OpenFile() is System.IO.Stream stream)
             {
+                stream.Dispose();
                 return openFileDlg.FileName;
             }
         }
@@ -268,10 +270,14 @@ public partial class UC_View : UserControl
     }
     public void SaveMacro()
     {
+        // Only the first preform is stored with the profile, so at least one preform must exist.
+        if (myView.myMillingData.ListOfPreforms.Count == 0)
+        {
+            C_States.Add(C_States.TypeState.NothingSelected);
+            return;
+        }
         W_MacroName myWindow = new W_MacroName(C_Macros.GetSaveName());
         myWindow.ShowDialog();
-        // Only the first preform is stored with the profile, so at least one preform must exist
-        // when the user confirms the name.
         if (myWindow.IsSaved) C_Macros.Save(myView.myMillingData.ListOfPreforms[0], myView.myMillingData.Profile, myWindow.Name);
     }
     public void OpenMacros()

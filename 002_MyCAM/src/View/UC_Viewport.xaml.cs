@@ -179,6 +179,11 @@ namespace MyCAM.View
 				{
 					CreateMenuProfile();
 				}
+				else
+				{
+					// Nothing to act on: the items of an earlier menu are dropped.
+					Menu.Items.Clear();
+				}
 			}
 		}
 

@@ -145,13 +145,20 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
 
                     foreach (NG_Preform item in ng_preform.ListOfPreforms)
                     {
-                        Preforms.Add(NoGraphicToGraphic(myView, item));
+                        // A member whose file could not be opened is left out.
+                        C_Preform member = NoGraphicToGraphic(myView, item);
+                        if (member != null) Preforms.Add(member);
                     }
 
                     Output = new C_Preform(myView.myRoot, Preforms)
                     {
                         myAnchor = Anchor
                     };
+
+                    Output.Index = ng_preform.Index;
+                    Output.IsClockWise = ng_preform.IsClockWise;
+                    Output.StopBefore = ng_preform.StopBefore;
+                    Output.StopAfter = ng_preform.StopAfter;
 
                     Output.Move(X, Y, Z);
 
@@ -203,6 +210,9 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
                     myView.Insert(Output);
                     break;
             }
+
+            // An imported preform whose file could not be opened has been reported by OpenPreform.
+            if (Output == null) return null;
 
             if (ng_preform.YRef != null)
             {

@@ -20,7 +20,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
 
         public NG_Preform GetPreformById(int index)
         {
-            return ListOfPreforms.First(x => x.Index == index);
+            return ListOfPreforms.FirstOrDefault(x => x.Index == index);
         }
 
         public NG_Preform ClonePreformById(int index)

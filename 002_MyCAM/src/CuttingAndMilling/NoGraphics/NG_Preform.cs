@@ -74,9 +74,9 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
         public NG_Preform Clone()
         {
             // Index is set to -1 so the copy is not taken for the original's slot until the caller
-            // assigns one. myTool is dereferenced here, so a preform without a tool throws. YRef
-            // and ZRef are not carried over and stay null on the copy.
-            NG_Preform newPreform = new NG_Preform() { Type = Type, FileName = FileName, AnchorType = AnchorType, AnchorLength = AnchorLength, AnchorPosition = AnchorPosition, Index = -1, IsClockWise = IsClockWise, StopBefore = StopBefore, StopAfter = StopAfter, OriginPoint = OriginPoint, myTool = myTool.Clone() };
+            // assigns one. A preform without a tool, such as a group, gives a copy without one.
+            // YRef and ZRef are not carried over and stay null on the copy.
+            NG_Preform newPreform = new NG_Preform() { Type = Type, FileName = FileName, AnchorType = AnchorType, AnchorLength = AnchorLength, AnchorPosition = AnchorPosition, Index = -1, IsClockWise = IsClockWise, StopBefore = StopBefore, StopAfter = StopAfter, OriginPoint = OriginPoint, myTool = myTool?.Clone() };
             foreach (var par in ListOfParameters)
                 newPreform.ListOfParameters.Add(new Parameter(par.Name, par.Value, "-"));
             foreach (var l in ListOfLayers)

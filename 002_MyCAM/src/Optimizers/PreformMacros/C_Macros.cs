@@ -218,7 +218,7 @@ namespace MyCAM.Optimizers.PreformMacros
                 try
                 {
                     C_Program.Refresh();
-                    XmlTextReader reader = new(xmlProfile.XmlFileName);
+                    using XmlTextReader reader = new(xmlProfile.XmlFileName);
                     // With the resolver set to null, external entities and DTDs are not fetched
                     // while reading.
                     reader.XmlResolver = null;
@@ -348,8 +348,7 @@ namespace MyCAM.Optimizers.PreformMacros
                                 break;
                         }
                     }
-                    // On an exception the reader is not closed here, and the file stays open until
-                    // the reader is collected.
+                    // On an exception the using declaration closes the reader.
                     reader.Close();
                     return true;
                 }
@@ -547,7 +546,8 @@ namespace MyCAM.Optimizers.PreformMacros
                 int count = 1;
                 // Only macros loaded into the list are checked, so a file saved since the last
                 // Initialize is not seen.
-                while (C_Macros.ListOfXmlProfiles.Exists(x => x.Macro.Id == name))
+                // An entry whose file gave no Macro (yet) holds no name.
+                while (C_Macros.ListOfXmlProfiles.Exists(x => x.Macro?.Id == name))
                 {
                     name = ElvoVan.Translations.Languages.GetTranslation("New macro") + " " + count.ToString();
                     count++;

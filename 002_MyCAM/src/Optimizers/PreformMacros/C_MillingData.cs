@@ -29,7 +29,8 @@ namespace MyCAM.Optimizers.PreformMacros
                 try
                 {
                     ListOfXmlMillingDatas.Clear();
-                    XmlTextReader reader = new(filename);
+                    // The using declaration also closes the reader when reading throws.
+                    using XmlTextReader reader = new(filename);
                     reader.XmlResolver = null;
                     // This placeholder is used if a Macro element appears before any Profile; that
                     // placeholder is never added to the list.
@@ -85,9 +86,8 @@ namespace MyCAM.Optimizers.PreformMacros
                                         if (xmlMillingData != null && id != "")
                                         {
                                             // Lookup is by Id, and the first match in library
-                                            // order wins. A profile whose Macro is null makes this
-                                            // throw and aborts the rest of the file.
-                                            XmlProfile? xmlProfile = C_Macros.ListOfXmlProfiles.FirstOrDefault(x => x.Macro.Id == id);
+                                            // order wins. A profile whose Macro is null is passed.
+                                            XmlProfile? xmlProfile = C_Macros.ListOfXmlProfiles.FirstOrDefault(x => x.Macro?.Id == id);
                                             if (xmlProfile != null)
                                             {
                                                 // A clone is used so overrides do not change the

@@ -110,11 +110,14 @@ namespace MyCAM.Optimizers.PreformMacros
                         W_MainWindow.LeftView.ClearPreforms();
                         C_Macros.GetProject(W_MainWindow.LeftView, Xml);
                         // Reached only if loading did not throw. On any exception the window stays
-                        // open without a message.
+                        // open and the error is shown.
                         Close();
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    C_States.Add(C_States.TypeState.ErrorOpening, C_States.Exception(ex.Message));
+                }
             }
         }
     }
