@@ -35,8 +35,8 @@ public partial class W_MainWindow : Window
         // Initialize Program
         C_Program.Refresh();
 
-        // Initialize Languages
-        Languages.Initialize(C_Program.PathLanguages);
+        // Initialize Languages; the loading is awaited before a language is chosen at the end.
+        Task loadingLanguages = Languages.Initialize(C_Program.PathLanguages);
 
         // Initialize 	Profiles Settings
         C_ProfilesSettings.Initialize(false);
@@ -139,6 +139,10 @@ public partial class W_MainWindow : Window
         // The style handler is attached before LoadSetting, so the initial SetStyle also recolours
         // the main menu.
         LoadSetting();
+
+        // A missing languages folder is reported, and the texts stay untranslated.
+        try { await loadingLanguages; }
+        catch (Exception ex) { C_States.Add(C_States.TypeState.ErrorOpening, C_States.Exception(ex.Message)); }
 
         // Change language - this must be the last, here has to be the event call from language setting! And this changes the titles
         Languages.OnChangeLanguage += OnChangeLanguage;

@@ -76,9 +76,10 @@ namespace ElvoVan.Translations
         #region Methods
 
         /// <summary>
-        /// Permite inicializar la clase con un directorio con archivos .xml
+        /// Permite inicializar la clase con un directorio con archivos .xml. The returned task
+        /// fails when the directory does not exist.
         /// </summary>
-        public static async void Initialize(string path)
+        public static async Task Initialize(string path)
         {
             // Only files with the exact extension ".xml" are read. The comparison is
             // case-sensitive, so ".XML" is skipped.
@@ -98,8 +99,9 @@ namespace ElvoVan.Translations
                         if (Lenguaje != null)
                         {
                             // Languages are appended to those already loaded. The list is not
-                            // cleared first.
-                            ListOfLanguages.Add(Lenguaje);
+                            // cleared first. A new list replaces the old one, so a reader on
+                            // another thread never sees it change.
+                            ListOfLanguages = new List<Language>(ListOfLanguages) { Lenguaje };
                         }
                     }
                 }
@@ -116,8 +118,8 @@ namespace ElvoVan.Translations
             try
             {
                 // Any read or parse error is caught below and returns null, so Initialize skips
-                // that file.
-                XmlTextReader reader = new XmlTextReader(FileName);
+                // that file; the reader is closed either way.
+                using XmlTextReader reader = new XmlTextReader(FileName);
                 // With no resolver, external references such as DTDs are not fetched.
                 reader.XmlResolver = null;
                 Language lenguaje = new Language();

@@ -5,35 +5,8 @@ namespace MyCAM.Tests;
 
 public class LanguagesTests
 {
-    /// <summary>
-    /// Languages.Initialize is async void: this context lets a test wait for it and see what it
-    /// threw.
-    /// </summary>
-    private sealed class AsyncVoidContext : SynchronizationContext
-    {
-        private readonly ManualResetEventSlim done = new();
-        private Exception? error;
-
-        public override void Post(SendOrPostCallback d, object? state)
-        {
-            try { d(state); } catch (Exception ex) { error = ex; }
-        }
-
-        public override void OperationCompleted() => done.Set();
-
-        public static Exception? Run(Action action)
-        {
-            AsyncVoidContext context = new();
-            SynchronizationContext? saved = Current;
-            SetSynchronizationContext(context);
-            try { action(); } finally { SetSynchronizationContext(saved); }
-            Assert.True(context.done.Wait(TimeSpan.FromSeconds(10)));
-            return context.error;
-        }
-    }
-
     [Fact]
-    public void LoadsAFolderSwitchesAndTranslates()
+    public async Task LoadsAFolderSwitchesAndTranslates()
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
         File.WriteAllText(Path.Combine(folder, "Français.xml"),
@@ -41,7 +14,7 @@ public class LanguagesTests
         File.WriteAllText(Path.Combine(folder, "English.xml"), "<Language Name=\"English\"></Language>");
         File.WriteAllText(Path.Combine(folder, "Skipped.txt"), "<Language Name=\"Skipped\"></Language>");
 
-        Assert.Null(AsyncVoidContext.Run(() => Languages.Initialize(folder)));
+        await Languages.Initialize(folder);
         Assert.Contains("Français", Languages.Names);
         Assert.Contains("English", Languages.Names);
         Assert.DoesNotContain("Skipped", Languages.Names);
@@ -71,9 +44,9 @@ public class LanguagesTests
     }
 
     [Fact]
-    public void TheShippedLanguagesLoadAndTranslate()
+    public async Task TheShippedLanguagesLoadAndTranslate()
     {
-        Assert.Null(AsyncVoidContext.Run(() => Languages.Initialize(Path.Combine(AppContext.BaseDirectory, "Languages"))));
+        await Languages.Initialize(Path.Combine(AppContext.BaseDirectory, "Languages"));
 
         Languages.SetLanguage("Español");
         Assert.Equal("Abrir proyecto", Languages.GetTranslation("Open project"));
@@ -81,13 +54,12 @@ public class LanguagesTests
     }
 
     [Fact]
-    public void InitializeFailsOnAMissingFolder()
+    public async Task InitializeFailsOnAMissingFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
-        Exception? error = AsyncVoidContext.Run(() => Languages.Initialize(folder));
+        Exception error = await Assert.ThrowsAsync<Exception>(() => Languages.Initialize(folder));
 
-        Assert.NotNull(error);
         Assert.Contains(folder, error.Message);
     }
 }

@@ -49,6 +49,8 @@ namespace MyCAM.Classes
         {
             Task<bool> Task = new(() =>
             {
+                // The file being read, which an error message names.
+                string Reading = PathSpindle_1;
                 try
                 {
                     // The shared spindle object is created before any file is read, so if one read
@@ -62,18 +64,19 @@ namespace MyCAM.Classes
                     rd.Read(new cadex.Base_UTF16String(PathSpindle_1), Es);
                     motherspindle.SpindlePart_1 = new C_SpindlePart(Es);
                     Es = new();
+                    Reading = PathSpindle_2;
                     rd.Read(new cadex.Base_UTF16String(PathSpindle_2), Es);
                     motherspindle.SpindlePart_2 = new C_SpindlePart(Es);
                     Es = new();
+                    Reading = PathSpindle_3;
                     rd.Read(new cadex.Base_UTF16String(PathSpindle_3), Es);
                     motherspindle.SpindlePart_3 = new C_SpindlePart(Es);
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    // Whichever of the three files fails, the error message names only the first
-                    // file's path.
-                    C_States.Add(C_States.TypeState.ErrorOpening, C_States.FileError(PathSpindle_1, ex.Message));
+                    // The error message names the file that failed.
+                    C_States.Add(C_States.TypeState.ErrorOpening, C_States.FileError(Reading, ex.Message));
                     return false;
                 }
             });
@@ -112,6 +115,8 @@ namespace MyCAM.Classes
         {
             Task<bool> Task = new(() =>
             {
+                // The file being read, which an error message names.
+                string Reading = PathClamp_1;
                 try
                 {
                     // The shared clamp object is created before reading, so a failed read leaves
@@ -123,18 +128,19 @@ namespace MyCAM.Classes
                     rd.Read(new cadex.Base_UTF16String(PathClamp_1), Es);
                     motherclamp.ClampPart_1 = new C_ClampPart(Es);
                     Es = new();
+                    Reading = PathClamp_2;
                     rd.Read(new cadex.Base_UTF16String(PathClamp_2), Es);
                     motherclamp.ClampPart_2 = new C_ClampPart(Es);
                     Es = new();
+                    Reading = PathClamp_3;
                     rd.Read(new cadex.Base_UTF16String(PathClamp_3), Es);
                     motherclamp.ClampPart_3 = new C_ClampPart(Es);
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    // Any failure among the three reads is reported with the first clamp file's
-                    // path.
-                    C_States.Add(C_States.TypeState.ErrorOpening, C_States.FileError(PathClamp_1, ex.Message));
+                    // The error message names the clamp file that failed.
+                    C_States.Add(C_States.TypeState.ErrorOpening, C_States.FileError(Reading, ex.Message));
                     return false;
                 }
             });

@@ -75,8 +75,6 @@ namespace MyCAM.CuttingAndMilling
         {
             W_Tree window = new();
             window.ShowDialog();
-            // Reopens the popup, because the modal dialog closes it.
-            Popup.IsPopupOpen = true;
             if (window.FileName != string.Empty)
             {
                 // Strips the profiles folder and its separator, so the stored profile path is
@@ -86,6 +84,9 @@ namespace MyCAM.CuttingAndMilling
                 UpdateVisualization(Path.Combine(Classes.C_Program.PathProfiles, SelectedProfile));
                 L_Profile.Content = Languages.GetTranslation("Profile") + ": [" + SelectedProfile + "]";
             }
+            // Reopens the popup, because the modal dialog closes it; its fields are filled from the
+            // preview drawn above.
+            Popup.IsPopupOpen = true;
         }
         private void UpdateVisualization(string filename)
         {

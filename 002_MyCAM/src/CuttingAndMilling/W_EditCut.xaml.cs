@@ -76,7 +76,7 @@ namespace MyCAM.CuttingAndMilling
             {
                 e.Handled = false;
             }
-            else if (e.Key == Key.NumLock)
+            else if (e.Key == Key.NumLock || e.Key == Key.OemPeriod)
             {
                 e.Handled = false;
             }

@@ -94,8 +94,9 @@ namespace MyCAM.MyCAD
 
         public void Close()
         {
+            // The drawing is deleted while the library still runs; before Load there is none.
+            myDrawing?.Delete();
             Lcad.Uninitialize(true);
-            myDrawing.Delete();
         }
         private void Initialize()
         {
@@ -111,13 +112,13 @@ namespace MyCAM.MyCAD
         {
             IntPtr Entity;
             // Walks the block's entity list and selects each entity until BlockGetNextEnt returns
-            // zero.
+            // zero; an empty block selects nothing.
             Entity = Lcad.BlockGetFirstEnt(Block);
-            do
+            while (Entity != IntPtr.Zero)
             {
                 Lcad.BlockSelectEnt(Block, Entity, true);
                 Entity = Lcad.BlockGetNextEnt(Block, Entity);
-            } while (Entity != IntPtr.Zero);
+            }
         }
         /// <summary>
         /// Run after changes to the block so the window shows them.

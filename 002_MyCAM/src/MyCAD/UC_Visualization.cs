@@ -55,15 +55,23 @@ namespace MyCAM.MyCAD
 
         public void Close()
         {
+            // The drawing is deleted while the library still runs; before Load there is none.
+            myDrawing?.Delete();
             Lcad.Uninitialize(true);
-            myDrawing.Delete();
         }
+
+        /// <summary>
+        /// The empty drawing the last Clear shows.
+        /// </summary>
+        private IntPtr hClearDrawing;
 
         public void Clear()
         {
-            // Clear works on a new drawing handle rather than on myDrawing.
-            IntPtr hDrawing = Lcad.CreateDrawing();
-            Lcad.DrwNew(hDrawing, "", hLcWnd);
+            // Clear works on a new drawing handle rather than on myDrawing; the previous call's
+            // one is deleted.
+            if (hClearDrawing != IntPtr.Zero) Lcad.DeleteDrawing(hClearDrawing);
+            hClearDrawing = Lcad.CreateDrawing();
+            Lcad.DrwNew(hClearDrawing, "", hLcWnd);
         }
         public void UpdateWnd(string filename)
         {

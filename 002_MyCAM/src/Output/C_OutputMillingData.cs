@@ -174,9 +174,9 @@ namespace MyCAM.Output
             try
             {
                 DynValue res = MyScript.DoFile(Path.Combine(C_Program.PathProcessor, "src", "main.lua"));
-                // res.String is null unless main.lua returns a string, so the script must return
-                // the code text.
-                GCode = res.String;
+                // res.String is null unless main.lua returns a string; a script that returns none
+                // gives an empty code.
+                GCode = res.String ?? "";
             }
             catch (ScriptRuntimeException err)
             {

@@ -888,10 +888,10 @@ namespace MyCAM.Project
                         AngArc = -360 + AngArc;
                     }
 
-                    // Clockwise arcs step from A1 by -StepAng down to -AngArc; points come from
-                    // the centre at radius H1.
+                    // Clockwise arcs step from A1 by -StepAng down to -AngArc, whether or not the
+                    // long way made it negative; points come from the centre at radius H1.
                     double Count = -StepAng;
-                    while (Count > AngArc)
+                    while (Count > -Math.Abs(AngArc))
                     {
                         //Get X coordinate
                         var XCalc = H1 * Math.Cos(C_Calculate.DegreesToRadians(A1 + Count));
@@ -1181,18 +1181,22 @@ namespace MyCAM.Project
                             FreeStart = Max + GetRightOffset(Angle);
                             break;
                         case 2:
-                            // An overlapping cut pushes the start of the last free space past its
-                            // right clearance; the space is dropped once a clamp no longer fits.
-                            var Free = ListOfFreeSpaces[ListOfFreeSpaces.Count - 1];
-                            Free.Start = Max + GetRightOffset(Angle);
-                            if (ClampW < Free.Finish - Free.Start)
+                            // An overlapping cut that reaches into the last free space pushes its
+                            // start past the cut's right clearance; the space is dropped once a
+                            // clamp no longer fits. A space that ends before the cut stays.
+                            var Free = ListOfFreeSpaces.LastOrDefault();
+                            if (Free != null && Min < Free.Finish + ClampW)
                             {
-                                Free.Draw();
-                            }
-                            else
-                            {
-                                Free.Delete();
-                                ListOfFreeSpaces.Remove(Free);
+                                Free.Start = Max + GetRightOffset(Angle);
+                                if (ClampW < Free.Finish - Free.Start)
+                                {
+                                    Free.Draw();
+                                }
+                                else
+                                {
+                                    Free.Delete();
+                                    ListOfFreeSpaces.Remove(Free);
+                                }
                             }
                             FreeStart = Max + GetRightOffset(Angle);
                             break;
@@ -1270,16 +1274,19 @@ namespace MyCAM.Project
                             FreeStart = Max + GetRightOffset(Angle);
                             break;
                         case 2:
-                            var Free = ListOfFreeSpaces[ListOfFreeSpaces.Count - 1];
-                            Free.Start = Max + GetRightOffset(Angle);
-                            if (ClampW < Free.Finish - Free.Start)
+                            var Free = ListOfFreeSpaces.LastOrDefault();
+                            if (Free != null && Min < Free.Finish + ClampW)
                             {
-                                Free.Draw();
-                            }
-                            else
-                            {
-                                Free.Delete();
-                                ListOfFreeSpaces.Remove(Free);
+                                Free.Start = Max + GetRightOffset(Angle);
+                                if (ClampW < Free.Finish - Free.Start)
+                                {
+                                    Free.Draw();
+                                }
+                                else
+                                {
+                                    Free.Delete();
+                                    ListOfFreeSpaces.Remove(Free);
+                                }
                             }
                             FreeStart = Max + GetRightOffset(Angle);
                             break;

@@ -50,11 +50,13 @@ namespace MyCAM.Settings
         // Click ----------------------------------------------------------
         private async void B_Save_Click(object sender, RoutedEventArgs e)
         {
-            // After this assignment the shared settings hold this same list instance, not a copy.
+            // The shared settings get a copy of this list, and their old list back when Save
+            // fails, so the edits reach them only through a successful save.
+            List<C_ProfileTemplate> old = C_ProfilesSettings.Current.ListOfProfiles;
             try
             {
                 // From local list to static class
-                C_ProfilesSettings.Current.ListOfProfiles = this._ListOfProfiles;
+                C_ProfilesSettings.Current.ListOfProfiles = this._ListOfProfiles.ConvertAll(p => p.Clone());
                 // ----------------------------------------------
 
                 var resultSave = await C_ProfilesSettings.Save();
@@ -63,6 +65,10 @@ namespace MyCAM.Settings
                 if (resultSave)
                 {
                     this.Close();
+                }
+                else
+                {
+                    C_ProfilesSettings.Current.ListOfProfiles = old;
                 }
             }
             catch (Exception ex)

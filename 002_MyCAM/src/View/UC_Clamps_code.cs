@@ -196,24 +196,25 @@ namespace MyCAM.View
 
         private void B_Left_Click(object sender, RoutedEventArgs e)
         {
-            if (Clamps.SelectedItem != null && T_Number.Text != string.Empty)
+            // A step that is no number, such as a lone period, moves nothing.
+            if (Clamps.SelectedItem != null && T_Number.Text != string.Empty && double.TryParse(T_Number.Text, out double Step))
             {
                 Draw.Clamp.C_Clamp T = (Draw.Clamp.C_Clamp)Clamps.SelectedItem;
 
                 // The nudge is not checked against the table here. The limits are applied on the
                 // next Move.
-                T.Move(T.Position - Convert.ToDouble(T_Number.Text));
+                T.Move(T.Position - Step);
                 myView.Update(true);
             }
         }
 
         private void B_Right_Click(object sender, RoutedEventArgs e)
         {
-            if (Clamps.SelectedItem != null && T_Number.Text != string.Empty)
+            if (Clamps.SelectedItem != null && T_Number.Text != string.Empty && double.TryParse(T_Number.Text, out double Step))
             {
                 Draw.Clamp.C_Clamp T = (Draw.Clamp.C_Clamp)Clamps.SelectedItem;
 
-                T.Move(T.Position + Convert.ToDouble(T_Number.Text));
+                T.Move(T.Position + Step);
                 myView.Update(true);
             }
         }

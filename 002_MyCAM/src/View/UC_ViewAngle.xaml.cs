@@ -113,6 +113,9 @@ namespace MyCAM.View
 
                     BaseRotate(MyCAM.Draw.C_Draw.Axis.X, Angle);
 
+                    // The root goes back into the scene, which ClearView may have emptied.
+                    myScene.Clear();
+                    InitScene();
                     myScene.Update();
                     myScene.Wait();
                 }

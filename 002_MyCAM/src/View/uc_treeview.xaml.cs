@@ -134,8 +134,8 @@ public partial class UC_TreeView : UserControl
                 // one preform stays selected after this block.
                 aPreform.Select(true);
 
-                // Deselect the last selected preform
-                if (this.LastPreform != null)
+                // Deselect the last selected preform, unless it is the one just selected
+                if (this.LastPreform != null && this.LastPreform != aPreform)
                 {
                     this.LastPreform.Select(false);
                 }
@@ -668,8 +668,8 @@ public partial class UC_TreeView : UserControl
         C_Preform aPreform = (C_Preform)mi.Tag;
         this.myView.Remove(aPreform);
         // The removed preform must not stay as LastPreform, or a later deselect would call Select
-        // on it.
-        this.LastPreform = null;
+        // on it; another highlighted preform stays tracked.
+        if (this.LastPreform == aPreform) this.LastPreform = null;
     }
     #endregion Preforms
 

@@ -132,11 +132,12 @@ namespace MyCAM.Optimizers.Templates
 						foreach (Parameter parameter in temp.ListOfParameters)
 							preform.SetAttribute(parameter.Name, parameter.Value.ToString());
 
-						// Only one level of nesting is written. The sub-preforms of a sub-preform
-						// are not saved.
+						// Members are written inside their group, at every depth.
 						if (temp.Type == C_Preform.TypeOfPreform.Group)
 						{
-							foreach (XmlPreform subpreform in temp.ListOfPreforms)
+							Queue<(XmlElement Element, XmlPreform Group)> groups = new([(preform, temp)]);
+							while (groups.TryDequeue(out var group))
+							foreach (XmlPreform subpreform in group.Group.ListOfPreforms)
 							{
 								XmlElement subpre = doc.CreateElement("SubPreform");
 								subpre.SetAttribute("Name", subpreform.Name);
@@ -146,7 +147,9 @@ namespace MyCAM.Optimizers.Templates
 								foreach (Parameter parameter in subpreform.ListOfParameters)
 									subpre.SetAttribute(parameter.Name, parameter.Value.ToString());
 
-								preform.AppendChild(subpre);
+								if (subpreform.Type == C_Preform.TypeOfPreform.Group)
+									groups.Enqueue((subpre, subpreform));
+								group.Element.AppendChild(subpre);
 							}
 						}
 
@@ -175,7 +178,7 @@ namespace MyCAM.Optimizers.Templates
 				{
 					C_Program.Refresh();
 					_templates.Clear();
-					XmlTextReader reader = new(Path);
+					using XmlTextReader reader = new(Path);
 					// A file containing a DOCTYPE throws here and is reported as an opening error.
 					reader.DtdProcessing = DtdProcessing.Prohibit;
 
@@ -187,6 +190,8 @@ namespace MyCAM.Optimizers.Templates
 					bool isRightSide = false;
 					List<Parameter> parameters = [];
 					List<XmlPreform> preforms = [];
+					// The member lists of the groups whose SubPreform element is still open.
+					Stack<List<XmlPreform>> parents = [];
 
 					while (reader.Read())
 					{
@@ -197,6 +202,7 @@ namespace MyCAM.Optimizers.Templates
 								{
 									case "Preform":
 										parameters = [];
+										bool isEmpty = reader.IsEmptyElement;
 										while (reader.MoveToNextAttribute())
 										{
 											switch (reader.Name)
@@ -214,14 +220,16 @@ namespace MyCAM.Optimizers.Templates
 
 										preforms = [];
 										// Non-group templates are complete once their attributes
-										// are read. Groups wait for their closing tag, because
-										// their SubPreform children come in between.
-										if (type != C_Preform.TypeOfPreform.Group)
+										// are read, as is a group with no sub-preforms, saved as a
+										// self-closing element. Other groups wait for their closing
+										// tag, because their SubPreform children come in between.
+										if (type != C_Preform.TypeOfPreform.Group || isEmpty)
 											_templates.Add(new XmlPreform(name, type, filename, isRightSide, parameters, preforms));
 										break;
 
 									case "SubPreform":
 										// Получение подчиненных деталей
+										bool subisEmpty = reader.IsEmptyElement;
 										string subname = "";
 										C_Preform.TypeOfPreform subtype = C_Preform.TypeOfPreform.Null;
 										string subfilename = "";
@@ -240,15 +248,21 @@ namespace MyCAM.Optimizers.Templates
 											}
 										}
 
-										preforms.Add(new XmlPreform(subname, subtype, subfilename, subisRightSide, subparameters, []));
+										XmlPreform subpreform = new(subname, subtype, subfilename, subisRightSide, subparameters, []);
+										preforms.Add(subpreform);
+										// The members of a sub-preform group follow inside it.
+										if (!subisEmpty)
+										{
+											parents.Push(preforms);
+											preforms = subpreform.ListOfPreforms;
+										}
 										break;
 								}
 								break;
 
 							case XmlNodeType.EndElement:
-								// A group with no sub-preforms is saved as a self-closing element.
-								// That gives no EndElement, so such a group is not added on
-								// reload.
+								if (reader.Name == "SubPreform")
+									preforms = parents.Pop();
 								if (reader.Name == "Preform")
 								{
 									if (type == C_Preform.TypeOfPreform.Group)
