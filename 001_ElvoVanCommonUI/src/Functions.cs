@@ -20,9 +20,7 @@ public class Functions
 
     private static void SetBlurEffect(Window window)
     {
-        BlurEffect blurEffect = new() { Radius = 3 };
-
-        window.Effect = blurEffect;
+        window.Effect = new BlurEffect { Radius = 3 };
     }
 
     private static void ResetBlurEffect(Window window)
