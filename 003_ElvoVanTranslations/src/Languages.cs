@@ -83,7 +83,7 @@ namespace ElvoVan.Translations
         {
             // Only files with the exact extension ".xml" are read. The comparison is
             // case-sensitive, so ".XML" is skipped.
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 if (!Directory.Exists(path))
                 {
@@ -107,8 +107,8 @@ namespace ElvoVan.Translations
                 }
                 return true;
             });
-            Task.Start();
-            await Task;
+            task.Start();
+            await task;
         }
         /// <summary>
         /// Metodo para abrir un archivo y leer su contenido.
