@@ -1,5 +1,5 @@
 // Stand-in for MaterialDesignThemes' PackIcon and PackIconKind: no glyph art, the icon shows the
-// name of its Kind. Used by 002_MyCAM/src/Tools/W_Loader.xaml and View/uc_treeview.xaml.cs.
+// name of its Kind. Used by 002_MyCAM/src/Tools/W_Loader.xaml and View/UC_TreeView.xaml.cs.
 using System.Windows;
 using System.Windows.Controls;
 
