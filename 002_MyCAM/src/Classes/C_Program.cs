@@ -47,7 +47,7 @@ namespace MyCAM.Classes
         /// </summary>
         private static async Task<bool> InitSpindle()
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 // The file being read, which an error message names.
                 string Reading = PathSpindle_1;
@@ -82,10 +82,10 @@ namespace MyCAM.Classes
             });
             // The task is built cold with the constructor, so it does nothing until Start is
             // called here.
-            Task.Start();
-            await Task;
+            task.Start();
+            await task;
             // The task has already finished at this point, so reading Result does not block.
-            return Task.Result;
+            return task.Result;
         }
         /// <summary>
         /// Every spindle placed in a scene is a clone of the single model loaded at startup;
@@ -113,7 +113,7 @@ namespace MyCAM.Classes
         /// </summary>
         private static async Task<bool> InitClamp()
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 // The file being read, which an error message names.
                 string Reading = PathClamp_1;
@@ -144,9 +144,9 @@ namespace MyCAM.Classes
                     return false;
                 }
             });
-            Task.Start();
-            await Task;
-            return Task.Result;
+            task.Start();
+            await task;
+            return task.Result;
         }
         /// <summary>
         /// Clamps are cloned from the single model loaded at startup and need InitClamp to have run

@@ -352,7 +352,7 @@ namespace MyCAM.Project
 
             // The check runs on a worker task; Message is captured by the lambda and read only
             // after the await finishes.
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -572,8 +572,8 @@ namespace MyCAM.Project
                 return true;
             });
 
-            Task.Start();
-            if (!await Task) return false;
+            task.Start();
+            if (!await task) return false;
 
             if (Message != string.Empty)
             {

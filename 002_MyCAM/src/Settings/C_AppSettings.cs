@@ -62,7 +62,7 @@ namespace MyCAM.Settings
         /// </summary>
         public static async Task<bool> Save(bool showmsg = true, bool refreshtimer = true)
         {
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -89,11 +89,11 @@ namespace MyCAM.Settings
                     return false;
                 }
             });
-            Task.Start(); await Task;
+            task.Start(); await task;
             // Runs after the await so a changed AutomaticSave or SaveEveryMinutes takes effect
             // once the file is written.
             if (refreshtimer) { RefreshTimer(); }
-            return Task.Result;
+            return task.Result;
         }
         static void Open()
         {

@@ -47,7 +47,7 @@ namespace MyCAM.Settings
         }
         public static async Task<bool> Save()
         {
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -87,8 +87,8 @@ namespace MyCAM.Settings
                     return false;
                 }
             });
-            Task.Start(); await Task;
-            return Task.Result;
+            task.Start(); await task;
+            return task.Result;
         }
         /// <summary>
         /// async void: callers cannot await it, so Current may still hold old values right after
@@ -97,7 +97,7 @@ namespace MyCAM.Settings
         static async void Open(bool fileChanged = false)
         {
             if (IsSynchronized && fileChanged && Watcher != null) Watcher.EnableRaisingEvents = false;
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -125,13 +125,13 @@ namespace MyCAM.Settings
                     return false;
                 }
             });
-            Task.Start(); await Task;
+            task.Start(); await task;
             // The watcher resumes even when the load failed; the notice is shown only when it
             // succeeded.
             if (IsSynchronized && fileChanged)
             {
                 if (Watcher != null) Watcher.EnableRaisingEvents = true;
-                if (Task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         public static void ToScript(Script Script)

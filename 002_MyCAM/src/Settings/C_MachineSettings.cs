@@ -54,7 +54,7 @@ namespace MyCAM.Settings
         }
         public static async Task<bool> Save()
         {
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -94,8 +94,8 @@ namespace MyCAM.Settings
                     return false;
                 }
             });
-            Task.Start(); await Task;
-            return Task.Result;
+            task.Start(); await task;
+            return task.Result;
         }
         /// <summary>
         /// async void, so Initialize returns before Current is replaced.
@@ -103,7 +103,7 @@ namespace MyCAM.Settings
         static async void Open(bool fileChanged = false)
         {
             if (IsSynchronized && fileChanged && Watcher != null) Watcher.EnableRaisingEvents = false;
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -132,13 +132,13 @@ namespace MyCAM.Settings
                     return false;
                 }
             });
-            Task.Start(); await Task;
+            task.Start(); await task;
             // The watcher resumes whether or not the load succeeded; the change notice is posted
             // only when it did.
             if (IsSynchronized && fileChanged)
             {
                 if (Watcher != null) Watcher.EnableRaisingEvents = true;
-                if (Task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         public static void ToScript(Script Script)

@@ -41,7 +41,7 @@ namespace MyCAM.Settings
         }
         public static async Task<bool> Save()
         {
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -78,8 +78,8 @@ namespace MyCAM.Settings
                     return false;
                 }
             });
-            Task.Start(); await Task;
-            return Task.Result;
+            task.Start(); await task;
+            return task.Result;
         }
         /// <summary>
         /// async void; Current is replaced later on a worker task.
@@ -87,7 +87,7 @@ namespace MyCAM.Settings
         static async void Open(bool fileChanged = false)
         {
             if (IsSynchronized && fileChanged && Watcher != null) Watcher.EnableRaisingEvents = false;
-            var Task = new Task<bool>(() =>
+            var task = new Task<bool>(() =>
             {
                 try
                 {
@@ -116,11 +116,11 @@ namespace MyCAM.Settings
                     return false;
                 }
             });
-            Task.Start(); await Task;
+            task.Start(); await task;
             if (IsSynchronized && fileChanged)
             {
                 if (Watcher != null) Watcher.EnableRaisingEvents = true;
-                if (Task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (task.Result) C_States.Add(C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         public static void ToScript(Script Script)

@@ -80,7 +80,7 @@ namespace MyCAM.Tools
         /// </summary>
         public static async void Save(bool WithState = true, string filename = "-")
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -131,8 +131,8 @@ namespace MyCAM.Tools
                     return false;
                 }
             });
-            Task.Start();
-            await Task;
+            task.Start();
+            await task;
         }
         /// <summary>
         /// Reads the library, from the external copy when synchronized and present, else the local
@@ -145,7 +145,7 @@ namespace MyCAM.Tools
             if (IsSynchronized & fileChanged & Watcher != null)
                 Watcher.EnableRaisingEvents = false;
 
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -186,10 +186,10 @@ namespace MyCAM.Tools
                     return false;
                 }
             });
-            Task.Start();
-            await Task;
+            task.Start();
+            await task;
             // An imported file is saved back to the default location so the import persists.
-            if (filename != "-" && Task.Result)
+            if (filename != "-" && task.Result)
             {
                 Save(true, "-");
             }
@@ -198,7 +198,7 @@ namespace MyCAM.Tools
             {
                 if (Watcher != null)
                     Watcher.EnableRaisingEvents = true;
-                if (Task.Result) Classes.C_States.Add(Classes.C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
+                if (task.Result) Classes.C_States.Add(Classes.C_States.TypeState.ChangeDetected, Languages.GetTranslation("Successfully opened") + " (" + Path.GetFileName(ExternalPath) + ")");
             }
         }
         /// <summary>

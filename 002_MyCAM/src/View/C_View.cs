@@ -186,7 +186,7 @@ namespace MyCAM.View
         }
         public async void OpenAsyncProfile(string filename)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
                {
                    if (File.Exists(filename))
                    {
@@ -197,8 +197,8 @@ namespace MyCAM.View
                    }
                    else { C_States.Add(C_States.TypeState.NoProfileFile, filename); return false; }
                });
-            Task.RunSynchronously();
-            bool Result = await Task;
+            task.RunSynchronously();
+            await task;
             // The window title is reset after the profile load, whether or not the file existed.
             Application.Current.MainWindow.Title = "MyCAM";
         }
@@ -240,7 +240,7 @@ namespace MyCAM.View
         }
         public async void OpenAsyncPreform(string filename)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 if (File.Exists(filename))
                 {
@@ -250,8 +250,8 @@ namespace MyCAM.View
                 else { C_States.Add(C_States.TypeState.NoPreformFile, filename); return false; }
             });
             // Runs on the calling thread, which owns the scene.
-            Task.RunSynchronously();
-            bool Result = await Task;
+            task.RunSynchronously();
+            await task;
         }
         public C_Preform ImportPreform(string filename)
         {
@@ -602,7 +602,7 @@ namespace MyCAM.View
                         {
                             // The process work runs on a worker task so the UI thread is not
                             // blocked. A task made with new does nothing until Start is called.
-                            Task<bool> Task = new(() =>
+                            Task<bool> task = new(() =>
                             {
                                 string myPath = C_AppSettings.Current.ExePath;
                                 if (C_AppSettings.Current.Synchronize)
@@ -631,8 +631,8 @@ namespace MyCAM.View
                                 }
                                 return true;
                             });
-                            Task.Start();
-                            bool Result = await Task;
+                            task.Start();
+                            await task;
                             return true;
                         }
                         catch { return false; }
@@ -729,7 +729,7 @@ namespace MyCAM.View
         }
         public async void Group()
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -751,12 +751,12 @@ namespace MyCAM.View
                 catch { return false; }
             });
             // Runs on the calling thread, which owns the scene and its event handlers.
-            Task.RunSynchronously();
-            bool Output = await Task;
+            task.RunSynchronously();
+            await task;
         }
         public async void UnGroup(C_Preform Preform = null)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 if (Preform is not null)
                 {
@@ -789,8 +789,8 @@ namespace MyCAM.View
                     return true;
                 }
             });
-            Task.RunSynchronously();
-            bool Result = await Task;
+            task.RunSynchronously();
+            await task;
         }
         public void AlignX()
         {

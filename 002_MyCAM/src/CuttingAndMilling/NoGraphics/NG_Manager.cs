@@ -19,7 +19,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
         {
             Graphic.myView.Clear(false, true);
 
-            Task<bool> Task = new Task<bool>(() =>
+            Task<bool> task = new Task<bool>(() =>
             {
                 try
                 {
@@ -56,16 +56,16 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
                 }
             });
 
-            Task.Start();
+            task.Start();
 
-            await Task;
+            await task;
         }
 
         public static async void NoGraphicToGraphic(C_Bar Bar, C_Cut Cut, C_MillingData Graphic)
         {
             Graphic.myView.Clear(false, true);
 
-            Task<bool> Task = new Task<bool>(() =>
+            Task<bool> task = new Task<bool>(() =>
             {
                 try
                 {
@@ -113,9 +113,9 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
                 }
             });
 
-            Task.Start();
+            task.Start();
 
-            await Task;
+            await task;
         }
 
         private static C_Preform NoGraphicToGraphic(C_View myView, NG_Preform ng_preform)

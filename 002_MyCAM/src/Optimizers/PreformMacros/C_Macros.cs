@@ -73,7 +73,7 @@ namespace MyCAM.Optimizers.PreformMacros
         /// </summary>
         public static async void Save(C_Preform Preform, C_Profile Profile, string filename)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -200,8 +200,8 @@ namespace MyCAM.Optimizers.PreformMacros
                     return false;
                 }
             });
-            Task.Start();
-            _ = await Task;
+            task.Start();
+            _ = await task;
         }
         #endregion Save
 
@@ -213,7 +213,7 @@ namespace MyCAM.Optimizers.PreformMacros
         /// </summary>
         private static async Task<bool> Open(XmlProfile xmlProfile)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -358,11 +358,11 @@ namespace MyCAM.Optimizers.PreformMacros
                     return false;
                 }
             });
-            Task.Start();
+            task.Start();
             // Awaiting the task and then reading Result does not block, because the task has
             // already finished.
-            _ = await Task;
-            return Task.Result;
+            _ = await task;
+            return task.Result;
         }
         #endregion Open
 
@@ -372,7 +372,7 @@ namespace MyCAM.Optimizers.PreformMacros
         /// </summary>
         public static async void HelpFile()
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -414,8 +414,8 @@ namespace MyCAM.Optimizers.PreformMacros
                     return false;
                 }
             });
-            Task.Start();
-            _ = await Task;
+            task.Start();
+            _ = await task;
         }
 
         #region Project
@@ -425,7 +425,7 @@ namespace MyCAM.Optimizers.PreformMacros
         /// </summary>
         public static async void GetProject(C_View View, XmlProfile xmlProfile)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -470,8 +470,8 @@ namespace MyCAM.Optimizers.PreformMacros
                     return false;
                 }
             });
-            Task.Start();
-            _ = await Task;
+            task.Start();
+            _ = await task;
         }
         #endregion Project
 

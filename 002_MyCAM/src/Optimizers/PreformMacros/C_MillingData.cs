@@ -24,7 +24,7 @@ namespace MyCAM.Optimizers.PreformMacros
         /// </summary>
         public static async void Open(string filename)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -193,8 +193,8 @@ namespace MyCAM.Optimizers.PreformMacros
                     return false;
                 }
             });
-            Task.Start();
-            _ = await Task;
+            task.Start();
+            _ = await task;
         }
 
         #region Project
@@ -204,7 +204,7 @@ namespace MyCAM.Optimizers.PreformMacros
         /// </summary>
         public static async void GetProject(C_View View, string code)
         {
-            Task<bool> Task = new(() =>
+            Task<bool> task = new(() =>
             {
                 try
                 {
@@ -253,8 +253,8 @@ namespace MyCAM.Optimizers.PreformMacros
                     return false;
                 }
             });
-            Task.Start();
-            _ = await Task;
+            task.Start();
+            _ = await task;
         }
         #endregion Project
     }

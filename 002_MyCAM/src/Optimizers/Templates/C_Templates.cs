@@ -104,7 +104,7 @@ namespace MyCAM.Optimizers.Templates
 		/// </summary>
 		public static async void Save()
 		{
-			Task<bool> Task = new(() =>
+			Task<bool> task = new(() =>
 			{
 				try
 				{
@@ -167,12 +167,12 @@ namespace MyCAM.Optimizers.Templates
 					return false;
 				}
 			});
-			Task.Start();
-			_ = await Task;
+			task.Start();
+			_ = await task;
 		}
 		static async void Open()
 		{
-			Task<bool> Task = new(() =>
+			Task<bool> task = new(() =>
 			{
 				try
 				{
@@ -280,8 +280,8 @@ namespace MyCAM.Optimizers.Templates
 					return false;
 				}
 			});
-			Task.Start();
-			_ = await Task;
+			task.Start();
+			_ = await task;
 		}
 
 		/// <summary>
