@@ -27,7 +27,7 @@ public static partial class Lcad
     {
         int nLen;
         string s_Prop = "";
-        nLen = PropGetStr2((IntPtr)hObject, idProp);
+        nLen = PropGetStr2(hObject, idProp);
         if (nLen > 0)
         {
             int i;

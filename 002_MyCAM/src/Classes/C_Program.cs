@@ -614,7 +614,7 @@ namespace MyCAM.Classes
         /// </summary>
         public static void SetStyle(Styles theStyle)
         {
-            ChangeStyle((Styles)theStyle);
+            ChangeStyle(theStyle);
         }
         public delegate void ChangeStyleDelegate(Styles theStyle);
         public enum Styles

@@ -333,7 +333,7 @@ namespace MyCAM.Project
 
             if (Message != string.Empty)
             {
-                C_States.Add(C_States.TypeState.CollisionsDetected, $"{Message}");
+                C_States.Add(C_States.TypeState.CollisionsDetected, Message);
                 return false;
             }
             else

@@ -56,14 +56,14 @@ namespace MyCAM.Tools
             Viewport.GridPlaneEnabled = false;
 
             Viewport.BackgroundStyle = new ModelPrs_BackgroundStyle(new ModelData_Color(0x8C8C8C));
-            ModelData_Color darkTextColor = new ModelData_Color(Convert.ToInt32(0x303030));
+            ModelData_Color darkTextColor = new ModelData_Color(0x303030);
 
             ModelPrs_ViewCubeStyle viewCubeStyle = new ModelPrs_ViewCubeStyle();
             viewCubeStyle.SetTextColor(darkTextColor);
             viewCubeStyle.SetTrihedronTextColor(darkTextColor);
-            viewCubeStyle.SetNormalColor(new ModelData_Color(Convert.ToInt32(0xF0F0F0)));
-            viewCubeStyle.SetHoveredColor(new ModelData_Color(Convert.ToInt32(0xDCDCDC)));
-            viewCubeStyle.SetPressedColor(new ModelData_Color(Convert.ToInt32(0xC8C8C8)));
+            viewCubeStyle.SetNormalColor(new ModelData_Color(0xF0F0F0));
+            viewCubeStyle.SetHoveredColor(new ModelData_Color(0xDCDCDC));
+            viewCubeStyle.SetPressedColor(new ModelData_Color(0xC8C8C8));
             Viewport.ViewCubeStyle = viewCubeStyle;
 
             Viewport.AttachToScene(myScene);

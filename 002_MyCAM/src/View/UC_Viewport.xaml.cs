@@ -41,24 +41,24 @@ namespace MyCAM.View
 			{
 				case Classes.C_Style.Styles.Dark:
 					this.Viewport.BackgroundStyle = new ModelPrs_BackgroundStyle(new ModelData_Color(0x8C8C8C));
-					ModelData_Color DarkTextColor = new ModelData_Color(Convert.ToInt32(0xE6E6E6));
+					ModelData_Color DarkTextColor = new ModelData_Color(0xE6E6E6);
 					ModelPrs_ViewCubeStyle DarkViewCubeStyle = new ModelPrs_ViewCubeStyle();
 					DarkViewCubeStyle.SetTextColor(DarkTextColor);
 					DarkViewCubeStyle.SetTrihedronTextColor(DarkTextColor);
-					DarkViewCubeStyle.SetNormalColor(new ModelData_Color(Convert.ToInt32(0x6E6E6E)));
-					DarkViewCubeStyle.SetHoveredColor(new ModelData_Color(Convert.ToInt32(0x545454)));
-					DarkViewCubeStyle.SetPressedColor(new ModelData_Color(Convert.ToInt32(0x474747)));
+					DarkViewCubeStyle.SetNormalColor(new ModelData_Color(0x6E6E6E));
+					DarkViewCubeStyle.SetHoveredColor(new ModelData_Color(0x545454));
+					DarkViewCubeStyle.SetPressedColor(new ModelData_Color(0x474747));
 					this.Viewport.ViewCubeStyle = DarkViewCubeStyle;
 					break;
 				case Classes.C_Style.Styles.Light:
 					this.Viewport.BackgroundStyle = new ModelPrs_BackgroundStyle(new ModelData_Color(0xF5F5F5));
-					ModelData_Color LightTextColor = new ModelData_Color(Convert.ToInt32(0x303030));
+					ModelData_Color LightTextColor = new ModelData_Color(0x303030);
 					ModelPrs_ViewCubeStyle LightViewCubeStyle = new ModelPrs_ViewCubeStyle();
 					LightViewCubeStyle.SetTextColor(LightTextColor);
 					LightViewCubeStyle.SetTrihedronTextColor(LightTextColor);
-					LightViewCubeStyle.SetNormalColor(new ModelData_Color(Convert.ToInt32(0xF0F0F0)));
-					LightViewCubeStyle.SetHoveredColor(new ModelData_Color(Convert.ToInt32(0xDCDCDC)));
-					LightViewCubeStyle.SetPressedColor(new ModelData_Color(Convert.ToInt32(0xC8C8C8)));
+					LightViewCubeStyle.SetNormalColor(new ModelData_Color(0xF0F0F0));
+					LightViewCubeStyle.SetHoveredColor(new ModelData_Color(0xDCDCDC));
+					LightViewCubeStyle.SetPressedColor(new ModelData_Color(0xC8C8C8));
 					this.Viewport.ViewCubeStyle = LightViewCubeStyle;
 					break;
 			}

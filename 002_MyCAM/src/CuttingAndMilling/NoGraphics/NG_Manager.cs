@@ -220,7 +220,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
 
                 foreach (Parameter parameter in ng_preform.YRef.ListOfSaveParameters)
                 {
-                    Temp.Add(new Parameter(parameter.Name, Convert.ToDouble(parameter.Value)));
+                    Temp.Add(new Parameter(parameter.Name, parameter.Value));
                 }
 
                 Output.YRef = new C_Reference(myView.myRoot, Temp, C_Draw.Axis.Y);
@@ -232,7 +232,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
 
                 foreach (Parameter parameter in ng_preform.ZRef.ListOfSaveParameters)
                 {
-                    Temp.Add(new Parameter(parameter.Name, Convert.ToDouble(parameter.Value)));
+                    Temp.Add(new Parameter(parameter.Name, parameter.Value));
                 }
 
                 Output.ZRef = new C_Reference(myView.myRoot, Temp, C_Draw.Axis.Z);

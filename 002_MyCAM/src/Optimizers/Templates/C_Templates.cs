@@ -450,13 +450,13 @@ namespace MyCAM.Optimizers.Templates
 			Viewport.GridPlaneEnabled = false;
 
 			Viewport.BackgroundStyle = new(new ModelData_Color(0x8c8c8c));
-			ModelData_Color GrayTextAndTrihedron = new(Convert.ToInt32(0x303030));
+			ModelData_Color GrayTextAndTrihedron = new(0x303030);
 			ModelPrs_ViewCubeStyle viewCubeStyle = new();
 			viewCubeStyle.SetTextColor(GrayTextAndTrihedron);
 			viewCubeStyle.SetTrihedronTextColor(GrayTextAndTrihedron);
-			viewCubeStyle.SetNormalColor(new(Convert.ToInt32(0xf0f0f0)));
-			viewCubeStyle.SetHoveredColor(new(Convert.ToInt32(0xdcdcdc)));
-			viewCubeStyle.SetPressedColor(new(Convert.ToInt32(0xc8c8c8)));
+			viewCubeStyle.SetNormalColor(new(0xf0f0f0));
+			viewCubeStyle.SetHoveredColor(new(0xdcdcdc));
+			viewCubeStyle.SetPressedColor(new(0xc8c8c8));
 			Viewport.ViewCubeStyle = viewCubeStyle;
 
 			Viewport.AttachToScene(myScene);
