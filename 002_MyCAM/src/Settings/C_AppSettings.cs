@@ -121,7 +121,7 @@ namespace MyCAM.Settings
             RefreshTimer();
         }
         static DispatcherTimer myTimer = new DispatcherTimer();
-        static void InitTimer() { myTimer.Tick += new EventHandler(MyTimer_Tick); }
+        static void InitTimer() { myTimer.Tick += MyTimer_Tick; }
         static void RefreshTimer()
         {
             // Whole minutes only; with SaveEveryMinutes at 0 the interval is zero.

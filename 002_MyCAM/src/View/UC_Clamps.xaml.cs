@@ -20,8 +20,8 @@ namespace MyCAM.View
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            C_Style.ChangeStyle += new C_Style.ChangeStyleDelegate(OnChangeStyle);
-            ElvoVan.Translations.Languages.OnChangeLanguage += new ElvoVan.Translations.Languages.OnChangeLanguageEventHandler(OnChangeLanguage);    
+            C_Style.ChangeStyle += OnChangeStyle;
+            ElvoVan.Translations.Languages.OnChangeLanguage += OnChangeLanguage;    
         }
 
         public void Initialize(C_View View)

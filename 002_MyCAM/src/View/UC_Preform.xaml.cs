@@ -56,7 +56,7 @@ namespace MyCAM.View
         /// <param name="e"></param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            Languages.OnChangeLanguage += new Languages.OnChangeLanguageEventHandler(OnChangeLanguage);
+            Languages.OnChangeLanguage += OnChangeLanguage;
             C_Style.ChangeStyle += OnChangeStyle;
         }
 

@@ -25,7 +25,7 @@ public partial class UC_TreeView : UserControl
     {
         // Only the tab headers follow a language change here. Tree texts are translated when built
         // and refresh on the next reload.
-        Translations.Languages.OnChangeLanguage += new Translations.Languages.OnChangeLanguageEventHandler(OnChangeLanguage);
+        Translations.Languages.OnChangeLanguage += OnChangeLanguage;
         C_Style.ChangeStyle += OnChangeStyle;
     }
 
@@ -55,7 +55,7 @@ public partial class UC_TreeView : UserControl
     public void SetView(C_View aView)
     {
         this.myView = aView;
-        this.myView.ChangeDraw += new C_View.ChangeDrawDelegate(this.MyView_ChangeDraw);
+        this.myView.ChangeDraw += this.MyView_ChangeDraw;
     }
 
     /// <summary>
@@ -211,7 +211,7 @@ public partial class UC_TreeView : UserControl
         PackIcon MyIcon = new PackIcon();
         MyIcon.Kind = PackIconKind.ChevronUpCircle;
         Mi.Icon = MyIcon;        
-        Mi.Click += new RoutedEventHandler(this.Up_Click);
+        Mi.Click += this.Up_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
@@ -220,7 +220,7 @@ public partial class UC_TreeView : UserControl
         MyIcon = new PackIcon();
         MyIcon.Kind = PackIconKind.ChevronDownCircle;
         Mi.Icon = MyIcon;
-        Mi.Click += new RoutedEventHandler(this.Down_Click);
+        Mi.Click += this.Down_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
@@ -229,7 +229,7 @@ public partial class UC_TreeView : UserControl
         MyIcon = new PackIcon();
         MyIcon.Kind = PackIconKind.ViewSplitHorizontal;
         Mi.Icon = MyIcon;
-        Mi.Click += new RoutedEventHandler(this.Move_Click);
+        Mi.Click += this.Move_Click;
         myMenu.Items.Add(Mi);
 
         Item.ContextMenu = myMenu;
@@ -490,7 +490,7 @@ public partial class UC_TreeView : UserControl
 
         Mi = new MenuItem();
         Mi.Header = Translations.Languages.GetTranslation("Edit");
-        Mi.Click += new RoutedEventHandler(this.EditPoject_Click);
+        Mi.Click += this.EditPoject_Click;
         myMenu.Items.Add(Mi);
 
         Item.ContextMenu = myMenu;
@@ -514,19 +514,19 @@ public partial class UC_TreeView : UserControl
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Edit");
-        Mi.Click += new RoutedEventHandler(this.EditProfile_Click);
+        Mi.Click += this.EditProfile_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Ghost");
-        Mi.Click += new RoutedEventHandler(this.GhostProfile_Click);
+        Mi.Click += this.GhostProfile_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Delete");
-        Mi.Click += new RoutedEventHandler(this.RemoveProfile_Click);
+        Mi.Click += this.RemoveProfile_Click;
         myMenu.Items.Add(Mi);
 
         Item.ContextMenu = myMenu;
@@ -571,7 +571,7 @@ public partial class UC_TreeView : UserControl
 
         Mi = new MenuItem();
         Mi.Header = Translations.Languages.GetTranslation("Clean");
-        Mi.Click += new RoutedEventHandler(this.ClearAllPreforms_Click);
+        Mi.Click += this.ClearAllPreforms_Click;
         myMenu.Items.Add(Mi);
 
         Item.ContextMenu = myMenu;
@@ -590,19 +590,19 @@ public partial class UC_TreeView : UserControl
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Edit");
-        Mi.Click += new RoutedEventHandler(this.EditPreform_Click);
+        Mi.Click += this.EditPreform_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Add as template");
-        Mi.Click += new RoutedEventHandler(this.AddTemplate_Click);
+        Mi.Click += this.AddTemplate_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Delete");
-        Mi.Click += new RoutedEventHandler(this.RemovePreform_Click);
+        Mi.Click += this.RemovePreform_Click;
         myMenu.Items.Add(Mi);
 
         Item.ContextMenu = myMenu;
@@ -616,25 +616,25 @@ public partial class UC_TreeView : UserControl
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Edit");
-        Mi.Click += new RoutedEventHandler(this.EditPreform_Click);
+        Mi.Click += this.EditPreform_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Add template");
-        Mi.Click += new RoutedEventHandler(this.AddTemplate_Click);
+        Mi.Click += this.AddTemplate_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Ungroup");
-        Mi.Click += new RoutedEventHandler(this.UnGroupPreform_Click);
+        Mi.Click += this.UnGroupPreform_Click;
         myMenu.Items.Add(Mi);
 
         Mi = new MenuItem();
         Mi.Tag = Item.Tag;
         Mi.Header = Translations.Languages.GetTranslation("Delete");
-        Mi.Click += new RoutedEventHandler(this.RemovePreform_Click);
+        Mi.Click += this.RemovePreform_Click;
         myMenu.Items.Add(Mi);
 
         Item.ContextMenu = myMenu;
