@@ -434,8 +434,7 @@ namespace MyCAM.Draw
         private ModelData_Line EntityToLine(C_Entity Ent)
         {
             ModelData_Direction Dir = new ModelData_Direction(0, Ent.DX, Ent.DY);
-            ModelData_Line Line = new ModelData_Line(new ModelData_Point(0, Ent.X, Ent.Y), Dir);
-            return Line;
+            return new ModelData_Line(new ModelData_Point(0, Ent.X, Ent.Y), Dir);
         }
         private ModelData_Circle EntityToCircle(C_Entity Ent)
         {

@@ -357,7 +357,6 @@ namespace MyCAM.Input
         public C_CustomTool AutomaticToolSelection(C_Preform.TypeOfPreform type, List<Parameter> listofparameters)
         {
             IEnumerable<C_Tool> tools = C_Tools.GetTools(type, listofparameters);
-            C_CustomTool customTool = new C_CustomTool();
             // Only the first tool returned is used, and the result is null when no tool matches,
             // so scripts must check for nil.
             C_Tool t = tools.FirstOrDefault();

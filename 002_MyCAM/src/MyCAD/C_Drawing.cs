@@ -494,8 +494,7 @@ namespace MyCAM.MyCAD
             double A2 = C_Calculate.GetAngle(H, Y2 - Y1);
             double dx = Math.Sin(C_Calculate.DegreesToRadians(A1));
             double dy = Math.Sin(C_Calculate.DegreesToRadians(A2));
-            C_Entity Entity = new C_Entity(IsClockWise, X1, Y1, dx, dy, H, X1, Y1, X2, Y2);
-            return Entity;
+            return new C_Entity(IsClockWise, X1, Y1, dx, dy, H, X1, Y1, X2, Y2);
         }
         public static C_Entity GetEntity(bool IsClockWise, bool IsReverse
             , double CX, double CY, double Radius, double X1, double Y1
@@ -519,8 +518,7 @@ namespace MyCAM.MyCAD
             {
                 U = U + (2 * Math.PI);
             }
-            C_Entity Entity = new C_Entity(IsClockWise,IsReverse, CX, CY, Radius, I, U, X1, Y1, X2, Y2, Arc);
-            return Entity;
+            return new C_Entity(IsClockWise,IsReverse, CX, CY, Radius, I, U, X1, Y1, X2, Y2, Arc);
 
         }
         private static double CalculateU(double CX, double X, double A)

@@ -50,12 +50,10 @@ namespace MyCAM.Output
             double x2 = Edge.EndVertex().Point().X();
             double y2 = Edge.EndVertex().Point().Y();
 
-            List<C_GObject> myXList = [
+            return [
                 new(x1, y1),
                 new(x2, y2),
             ];
-
-            return myXList;
         }
         /// <summary>
         /// The endpoints are taken in reverse order: the first object is a line move to the end
@@ -69,11 +67,10 @@ namespace MyCAM.Output
             double x2 = Edge.StartVertex().Point().X();
             double y2 = Edge.StartVertex().Point().Y();
 
-            List<C_GObject> myXList = [
+            return [
                 new(x1, y1),
                 new(x2, y2, CX, CY, IsClockWise, 5.0),
             ];
-            return myXList;
         }
 
     }

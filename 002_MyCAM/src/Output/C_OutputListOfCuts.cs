@@ -77,7 +77,7 @@ namespace MyCAM.Output
                 // The script return value is ignored; the list of cuts is output only through side
                 // effects of the script, such as myMethods calls. Only ScriptRuntimeException is
                 // caught, so syntax errors in main.lua propagate to the caller.
-                DynValue res = MyScript.DoFile(Path.Combine(C_Program.PathProcessor, "src", "main.lua"));
+                MyScript.DoFile(Path.Combine(C_Program.PathProcessor, "src", "main.lua"));
             }
             catch (ScriptRuntimeException err)
             {

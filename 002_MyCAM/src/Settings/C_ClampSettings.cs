@@ -57,15 +57,13 @@ namespace MyCAM.Settings
 
                     C_Program.Refresh();
 
-                    var o = Current;
-
                     JsonSerializerOptions jso = new JsonSerializerOptions
                     {
                         WriteIndented = true,
                         Encoder = JavaScriptEncoder.Create(UnicodeRanges.All),
                     };
 
-                    string json = JsonSerializer.Serialize(o, jso);
+                    string json = JsonSerializer.Serialize(Current, jso);
                     // The local file is always written first; the external copy only when
                     // synchronizing, with the same JSON.
                     File.WriteAllText(FileName, json);

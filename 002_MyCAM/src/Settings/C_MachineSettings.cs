@@ -64,15 +64,13 @@ namespace MyCAM.Settings
 
                     C_Program.Refresh();
 
-                    var o = Current;
-
                     JsonSerializerOptions jso = new JsonSerializerOptions
                     {
                         WriteIndented = true,
                         Encoder = JavaScriptEncoder.Create(UnicodeRanges.All),
                     };
 
-                    string json = JsonSerializer.Serialize(o, jso);
+                    string json = JsonSerializer.Serialize(Current, jso);
                     // Local copy first, then the external mirror with identical content; a failure
                     // on the external write is reported with the local file name.
                     File.WriteAllText(FileName, json);

@@ -50,15 +50,13 @@ namespace MyCAM.Settings
 
                     C_Program.Refresh();
 
-                    var o = Current;
-
                     JsonSerializerOptions jso = new JsonSerializerOptions
                     {
                         WriteIndented = true,
                         Encoder = JavaScriptEncoder.Create(UnicodeRanges.All),
                     };
 
-                    string json = JsonSerializer.Serialize(o, jso);
+                    string json = JsonSerializer.Serialize(Current, jso);
                     File.WriteAllText(FileName, json);
 
                     if (IsSynchronized)

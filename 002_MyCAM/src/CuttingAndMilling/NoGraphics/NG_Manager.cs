@@ -371,8 +371,7 @@ namespace MyCAM.CuttingAndMilling.NoGraphics
             {
                 foreach (C_Preform item in preform.ListOfPreforms)
                 {
-                    NG_Preform Temp = GraphicToNoGraphic(Graphic, item);
-                    Output.ListOfPreforms.Add(Temp);
+                    Output.ListOfPreforms.Add(GraphicToNoGraphic(Graphic, item));
                 }
             }
 

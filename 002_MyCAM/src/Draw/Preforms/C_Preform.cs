@@ -1023,15 +1023,13 @@ public class C_Preform : C_Draw {
 
   private ModelData_Line EntityToLine(C_Entity Ent) {
     ModelData_Direction dir = new ModelData_Direction(Ent.DX, Ent.DY, 0);
-    ModelData_Line line = new ModelData_Line(new ModelData_Point(Ent.X, Ent.Y, 0), dir);
-    return line;
+    return new ModelData_Line(new ModelData_Point(Ent.X, Ent.Y, 0), dir);
   }
 
   private ModelData_Circle EntityToCircle(C_Entity Ent) {
     ModelData_Point center = new ModelData_Point(Ent.X, Ent.Y, 0);
     ModelData_Axis2Placement axis = new ModelData_Axis2Placement(center, ModelData_Direction.ZDir(), ModelData_Direction.XDir());
-    ModelData_Circle c = new ModelData_Circle(axis, Ent.Radius);
-    return c;
+    return new ModelData_Circle(axis, Ent.Radius);
   }
 
 
