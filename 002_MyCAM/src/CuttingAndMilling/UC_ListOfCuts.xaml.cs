@@ -128,10 +128,9 @@ namespace MyCAM.CuttingAndMilling
 
         private void UserControl_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // The name reads backwards: this is true when the selected bar's popup is closed. The
-            // arrow keys move the selection only then, so typing in an open popup keeps its caret
-            // movement.
-            bool BarPopupIsOpen = true;
+            // The arrow keys move the selection only while the selected bar's popup is closed, so
+            // typing in an open popup keeps its caret movement.
+            bool BarPopupIsClosed = true;
 
             if (C_ListOfCuts.IsSomethingSelected())
             {
@@ -145,7 +144,7 @@ namespace MyCAM.CuttingAndMilling
                             // not block navigation.
                             if (Bar.Popup.IsPopupOpen)
                             {
-                                BarPopupIsOpen = false;
+                                BarPopupIsClosed = false;
                             }
                         }
                     }
@@ -156,7 +155,7 @@ namespace MyCAM.CuttingAndMilling
             {
                 case Key.Right:
                     {
-                        if (BarPopupIsOpen)
+                        if (BarPopupIsClosed)
                         {
                             C_ListOfCuts.SelectNext();
                             e.Handled = true;
@@ -166,7 +165,7 @@ namespace MyCAM.CuttingAndMilling
 
                 case Key.Left:
                     {
-                        if (BarPopupIsOpen)
+                        if (BarPopupIsClosed)
                         {
                             C_ListOfCuts.SelectPrevious();
                             e.Handled = true;
@@ -176,7 +175,7 @@ namespace MyCAM.CuttingAndMilling
 
                 case Key.Up:
                     {
-                        if (BarPopupIsOpen)
+                        if (BarPopupIsClosed)
                         {
                             C_ListOfCuts.SelectUp();
                             e.Handled = true;
@@ -186,7 +185,7 @@ namespace MyCAM.CuttingAndMilling
 
                 case Key.Down:
                     {
-                        if (BarPopupIsOpen)
+                        if (BarPopupIsClosed)
                         {
                             C_ListOfCuts.SelectDown();
                             e.Handled = true;

@@ -99,24 +99,24 @@ namespace MyCAM.Draw
         /// </summary>
         public C_Reference(ModelPrs_SceneNode aRoot, List<Classes.Parameter> List, Axis axi)
         {
-            double zp = List.FirstOrDefault(x => x.Name == "X").Value;
+            double xp = List.FirstOrDefault(x => x.Name == "X").Value;
             double yp = List.FirstOrDefault(x => x.Name == "Y").Value;
-            double xp = List.FirstOrDefault(x => x.Name == "Z").Value;
+            double zp = List.FirstOrDefault(x => x.Name == "Z").Value;
             double le = List.FirstOrDefault(x => x.Name == "Length").Value;
             double di = List.FirstOrDefault(x => x.Name == "Direction").Value;
             _offset = List.FirstOrDefault(x => x.Name == "Offset").Value;
 
-            ModelData_Line Line = new ModelData_Line(new ModelData_Point(zp, yp, xp), ModelData_Direction.XDir());
+            ModelData_Line Line = new ModelData_Line(new ModelData_Point(xp, yp, zp), ModelData_Direction.XDir());
             switch (di)
             {
                 case 1:
-                    Line = new ModelData_Line(new ModelData_Point(zp, yp, xp), ModelData_Direction.XDir());
+                    Line = new ModelData_Line(new ModelData_Point(xp, yp, zp), ModelData_Direction.XDir());
                     break;
                 case 2:
-                    Line = new ModelData_Line(new ModelData_Point(zp, yp, xp), ModelData_Direction.YDir());
+                    Line = new ModelData_Line(new ModelData_Point(xp, yp, zp), ModelData_Direction.YDir());
                     break;
                 case 3:
-                    Line = new ModelData_Line(new ModelData_Point(zp, yp, xp), ModelData_Direction.ZDir());
+                    Line = new ModelData_Line(new ModelData_Point(xp, yp, zp), ModelData_Direction.ZDir());
                     break;
             }
             ModelData_Edge edge = new ModelData_Edge(Line,0,le);

@@ -121,12 +121,12 @@ namespace MyCAM.Output
 
             // The larger width and height of the two profiles are passed, so the script sees a box
             // that covers both.
-            double PreformWidth = Project.Profile.Width;
-            double PreformHeight = Project.Profile.Height;
+            double ProfileWidth = Project.Profile.Width;
+            double ProfileHeight = Project.Profile.Height;
             if(Project.Profile2!= null)
             {
-                if (PreformWidth < Project.Profile2.Width) PreformWidth = Project.Profile2.Width;
-                if (PreformHeight < Project.Profile2.Height) PreformHeight = Project.Profile2.Height;
+                if (ProfileWidth < Project.Profile2.Width) ProfileWidth = Project.Profile2.Width;
+                if (ProfileHeight < Project.Profile2.Height) ProfileHeight = Project.Profile2.Height;
             }
 
             UserData.RegisterType<C_Preform>();
@@ -163,8 +163,8 @@ namespace MyCAM.Output
             MyScript.Globals["Side"] = (int)Project.Side;
             MyScript.Globals["ListOfPreforms"] = List;
             MyScript.Globals["ListOfClamps"] = Project.ListOfClamps;
-            MyScript.Globals["ProfileWidth"] = PreformWidth;
-            MyScript.Globals["ProfileHeight"] = PreformHeight;
+            MyScript.Globals["ProfileWidth"] = ProfileWidth;
+            MyScript.Globals["ProfileHeight"] = ProfileHeight;
             MyScript.Globals["ProfileLength"] = Project.Profile.Length;
             MyScript.Globals["Language"] = C_AppSettings.Current.Language;
             MyScript.Globals["PathProcessor"] = C_Program.PathProcessor + @"\";

@@ -431,12 +431,12 @@ namespace MyCAM.View
                 {
                    List<C_Preform> myReturnSelection = new();
                    var mySelection = mySelectionManager.GetSelection();
-                   foreach (var _Preform in mySelection)
+                   foreach (var _Node in mySelection)
                    {
                        // Picks on the profile itself are ignored. Only preforms are returned.
-                       if (_Preform.GetHashCode() != myMillingData.Profile.myRoot.GetHashCode())
+                       if (_Node.GetHashCode() != myMillingData.Profile.myRoot.GetHashCode())
                        {
-                           C_Preform Preform = GetPreform(_Preform.GetHashCode(), withgroups);
+                           C_Preform Preform = GetPreform(_Node.GetHashCode(), withgroups);
                            if (Preform != null) { myReturnSelection.Add(Preform); }
                        }
                    }
@@ -1040,13 +1040,13 @@ namespace MyCAM.View
         /// </summary>
         void Profile_ChangeLength()
         {
-            foreach(var _Anchor in myMillingData.ListOfPreforms)
+            foreach(var _Preform in myMillingData.ListOfPreforms)
             {
-                _Anchor.myAnchor.SetPosition(_Anchor.GetParameter("X", 0), _Anchor.IsRightSide);
-                double myNewX = _Anchor.myAnchor.GetPosition(myMillingData.Profile.Length, _Anchor.IsRightSide);
-                double myY = _Anchor.GetParameter("Y", 0);
-                double myZ = _Anchor.GetParameter("Z", 0);
-                _Anchor.Move(myNewX, myY, myZ);
+                _Preform.myAnchor.SetPosition(_Preform.GetParameter("X", 0), _Preform.IsRightSide);
+                double myNewX = _Preform.myAnchor.GetPosition(myMillingData.Profile.Length, _Preform.IsRightSide);
+                double myY = _Preform.GetParameter("Y", 0);
+                double myZ = _Preform.GetParameter("Z", 0);
+                _Preform.Move(myNewX, myY, myZ);
             }
             Update();
         }

@@ -29,7 +29,7 @@ namespace MyCAM.View
 		{
 			myView = View;
 			// Call once. Each call adds another handler to these events.
-			this.SizeChanged += UC_View_SizeChanged;
+			this.SizeChanged += UC_Viewport_SizeChanged;
 			Classes.C_Style.ChangeStyle += OnChangeStyle;
 			Viewport.Manipulator.SetMode(ModelPrs_ManipulatorMode.Translate);
 		}
@@ -99,7 +99,7 @@ namespace MyCAM.View
 			{
 				// The clone is taken before X, Y and Z change, so the clipboard gets the pre-move
 				// state to restore on undo.
-				C_Preform NewPreform = MPreform.Clone(new ModelPrs_SceneNode(), -9999, -9999, -9999, -9999);
+				C_Preform PBefore = MPreform.Clone(new ModelPrs_SceneNode(), -9999, -9999, -9999, -9999);
 
 				ModelData_Box newBox = new ModelData_Box();
 				ModelAlgo_BoundingBox.Compute(MPreform.myModel, newBox);
@@ -125,7 +125,7 @@ namespace MyCAM.View
 				}
 				MPreform.ListOfParameters.First(x => x.Name == "Y").Value += Dy;
 				MPreform.ListOfParameters.First(x => x.Name == "Z").Value += Dz;
-				this.myView.myMillingData.Clipboard.Add(MPreform, NewPreform);
+				this.myView.myMillingData.Clipboard.Add(MPreform, PBefore);
 
 				//Only to Group
 				if(MPreform.Type != C_Preform.TypeOfPreform.Group)
@@ -144,7 +144,7 @@ namespace MyCAM.View
 		}
 		#endregion
 
-		private void UC_View_SizeChanged(object sender, SizeChangedEventArgs e)
+		private void UC_Viewport_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			int Margin = 5;
 			double width = e.NewSize.Width;

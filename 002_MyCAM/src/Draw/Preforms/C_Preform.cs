@@ -550,28 +550,28 @@ public class C_Preform : C_Draw {
   }
 
   private ModelData_Face DoKeySlot(bool Mirror = false) {
-    double MaDiameter = GetParameter("MaDiameter", 0) / 2;
-    double MiDiameter = GetParameter("MiDiameter", 0) / 2;
+    double MaRadius = GetParameter("MaDiameter", 0) / 2;
+    double MiRadius = GetParameter("MiDiameter", 0) / 2;
     // Length here is the straight span between the two arc centres. For example, D1 20, D2 10 and
     // L 40 give 40 - (10 + 5) = 25.
-    double Length = GetParameter("Length", 0) - (MaDiameter + MiDiameter);
+    double Length = GetParameter("Length", 0) - (MaRadius + MiRadius);
     double Rotation = GetParameter("Rotation", 0);
     // This is the half-angle where the large circle meets the small-radius tangent lines. It needs
     // D2 <= D1, otherwise Asin returns NaN; HasRestrictions enforces that.
-    double MaAngle = Math.Asin(MiDiameter / MaDiameter);
+    double MaAngle = Math.Asin(MiRadius / MaRadius);
 
     double MaAngle0 = MaAngle;
     double MaAngle1 = Math.PI * 2 - MaAngle;
 
     // MidX is the x where the large arc ends. For example, with radii 10 and 5 the angle is
     // asin(0.5) = 30°, so MidX = 10*cos30 ≈ 8.66 and LineLength is about 16.34.
-    double MidX = MaDiameter * Math.Cos(MaAngle);
-    double MidY = MiDiameter;
+    double MidX = MaRadius * Math.Cos(MaAngle);
+    double MidY = MiRadius;
     double LineLength = Length - MidX;
 
 
-    ModelData_Wire wire = new ModelData_Wire(Circle(0, 0, MaDiameter, MaAngle0, MaAngle1, Rotation));
-    wire.Append(Circle(Length, 0, MiDiameter, GetRad(0.75), GetRad(1.25), Rotation));
+    ModelData_Wire wire = new ModelData_Wire(Circle(0, 0, MaRadius, MaAngle0, MaAngle1, Rotation));
+    wire.Append(Circle(Length, 0, MiRadius, GetRad(0.75), GetRad(1.25), Rotation));
     wire.Append(Line(MidX, MidY, LineLength, Axis.X, true, Rotation));
     wire.Append(Line(Length, -MidY, LineLength, Axis.X, false, Rotation));
     ModelData_Plane pl = new ModelData_Plane(new ModelData_Axis3Placement());
@@ -583,26 +583,25 @@ public class C_Preform : C_Draw {
   private List<C_GObject> ProcessKeySlot(double ToolRadius) {
     double MaRadius = GetParameter("MaDiameter", 0) / 2;
     double MiRadius = GetParameter("MiDiameter", 0) / 2;
-    // Despite the names, these are radii shrunk by the tool radius. Length still uses the unshrunk
-    // radii, so the arc centres stay fixed.
-    double MaDiameter = MaRadius - ToolRadius;
-    double MiDiameter = MiRadius - ToolRadius;
+    // These are the radii shrunk by the tool radius. Length still uses the unshrunk radii, so the
+    // arc centres stay fixed.
+    double MaPathRadius = MaRadius - ToolRadius;
+    double MiPathRadius = MiRadius - ToolRadius;
     double Length = GetParameter("Length", 0) - (MaRadius + MiRadius);
     double Rotation = GetParameter("Rotation", 0);
 
     // A zero small radius after offsetting would make the arc degenerate, so 0.05 is kept as a
     // minimum. A negative value is not caught.
-    if (MiDiameter == 0) {
-      MiDiameter = 0.05;
+    if (MiPathRadius == 0) {
+      MiPathRadius = 0.05;
     }
-    double MaAngle = Math.Asin(MiDiameter / MaDiameter);
+    double MaAngle = Math.Asin(MiPathRadius / MaPathRadius);
     double MaAngle0 = MaAngle;
     double MaAngle1 = Math.PI * 2 - MaAngle;
-    // In this method Y is the x coordinate along the slot and X is the half-width, the reverse of
-    // their names; they match MidX and MidY in DoKeySlot.
-    double Y = MaDiameter * Math.Cos(MaAngle);
-    double X = MiDiameter;
-    double LineLength = Length - Y;
+    // As in DoKeySlot, MidX is the x coordinate along the slot and MidY is the half-width.
+    double MidX = MaPathRadius * Math.Cos(MaAngle);
+    double MidY = MiPathRadius;
+    double LineLength = Length - MidX;
 
     ModelData_Edge L1;
     ModelData_Edge L2;
@@ -613,16 +612,16 @@ public class C_Preform : C_Draw {
     // the line offsets swap sign.
     if (IsClockWise) {
       // CW
-      L1 = Line(Y, X, LineLength, Axis.X, true, Rotation);
-      L2 = Circle(Length, 0, MiDiameter, GetRad(0.75), GetRad(1.25), Rotation);
-      L3 = Line(Length, -X, LineLength, Axis.X, false, Rotation);
-      L4 = Circle(0, 0, MaDiameter, MaAngle0, MaAngle1, Rotation);
+      L1 = Line(MidX, MidY, LineLength, Axis.X, true, Rotation);
+      L2 = Circle(Length, 0, MiPathRadius, GetRad(0.75), GetRad(1.25), Rotation);
+      L3 = Line(Length, -MidY, LineLength, Axis.X, false, Rotation);
+      L4 = Circle(0, 0, MaPathRadius, MaAngle0, MaAngle1, Rotation);
     } else {
       // CCW
-      L1 = Line(Y, -X, LineLength, Axis.X, true, Rotation);
-      L2 = Circle(Length, 0, MiDiameter, GetRad(0.75), GetRad(1.25), Rotation, true);
-      L3 = Line(Length, X, LineLength, Axis.X, false, Rotation);
-      L4 = Circle(0, 0, MaDiameter, MaAngle0, MaAngle1, Rotation, true);
+      L1 = Line(MidX, -MidY, LineLength, Axis.X, true, Rotation);
+      L2 = Circle(Length, 0, MiPathRadius, GetRad(0.75), GetRad(1.25), Rotation, true);
+      L3 = Line(Length, MidY, LineLength, Axis.X, false, Rotation);
+      L4 = Circle(0, 0, MaPathRadius, MaAngle0, MaAngle1, Rotation, true);
     }
 
     List<C_GObject> list = new();
@@ -1078,12 +1077,12 @@ public class C_Preform : C_Draw {
 
     // SIDEMILLING
     if (type == TypeOfPreform.SideMilling) {
-      double Rotate = Tool.GetParameter("CutDiameter", 0) / 2;
+      double rad = Tool.GetParameter("CutDiameter", 0) / 2;
       double Width = list.FirstOrDefault(x => x.Name == "Width").Value;
       double Height = list.FirstOrDefault(x => x.Name == "Height").Value;
       // This is the same chord as in ProcessSideMilling. The chord must fit in Height, otherwise
       // the path length would go negative. A Width over the cutter's diameter gives no chord (NaN).
-      double catetto = Math.Sqrt(Math.Pow(Rotate, 2) - Math.Pow(Rotate - Width, 2)) * 2;
+      double catetto = Math.Sqrt(Math.Pow(rad, 2) - Math.Pow(rad - Width, 2)) * 2;
       if (double.IsNaN(catetto) || catetto > Height) {
         C_States.Add(C_States.TypeState.ParametersWasWrong, ElvoVan.Translations.Languages.GetTranslation("The calculation was wrong please make [L1] higher o [L2] lower"));
         return false;
