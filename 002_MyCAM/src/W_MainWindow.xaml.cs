@@ -204,9 +204,9 @@ public partial class W_MainWindow : Window
     /// <summary>
     /// Only Dark and Light change the menu background. Any other style leaves the previous colour.
     /// </summary>
-    private void OnChangeStyle(C_Style.Styles theStyles)
+    private void OnChangeStyle(C_Style.Styles theStyle)
     {
-        switch (theStyles)
+        switch (theStyle)
         {
             case C_Style.Styles.Dark:
                 M_Main.Background = Brushes.Gray;
@@ -536,8 +536,8 @@ public partial class W_MainWindow : Window
 
     private void B_Loader_Click(object sender, RoutedEventArgs e)
     {
-        W_Loader drawingPaperFormat = new();
-        drawingPaperFormat.ShowDialog();
+        W_Loader loaderWindow = new();
+        loaderWindow.ShowDialog();
     }
 
     private void B_App_Click(object sender, RoutedEventArgs e)

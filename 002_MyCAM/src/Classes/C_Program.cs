@@ -281,14 +281,14 @@ namespace MyCAM.Classes
         /// </summary>
         public static StackPanel DoToolTip(TypeOfImage Type = TypeOfImage.Measure, string Header = "-")
         {
-            StackPanel Text = new();
-            Text.Orientation = Orientation.Vertical;
+            StackPanel ToolTipPanel = new();
+            ToolTipPanel.Orientation = Orientation.Vertical;
 
             if (Header != "-")
             {
                 TextBlock Header_Text = new();
                 Header_Text.Text = Header;
-                Text.Children.Add(Header_Text);
+                ToolTipPanel.Children.Add(Header_Text);
             }
 
             // GetImage returns null when loading fails, so the null check keeps the panel free of
@@ -296,9 +296,9 @@ namespace MyCAM.Classes
             Image Image = GetImage(Type, 250);
             if (Image != null)
             {
-                Text.Children.Add(Image);
+                ToolTipPanel.Children.Add(Image);
             }
-            return Text;
+            return ToolTipPanel;
         }
         /// <summary>
         /// The image comes before the text inside a fixed 24-high horizontal row.

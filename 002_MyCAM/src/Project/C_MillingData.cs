@@ -1013,11 +1013,11 @@ namespace MyCAM.Project
 
             // With two tables each free space is cut to the gap between FinishTable1 and
             // StartTable2; pieces shorter than a clamp are removed, and the removals are collected
-            // in Temp because the list cannot change while it is being enumerated.
+            // in ToRemove because the list cannot change while it is being enumerated.
             if (C_AppSettings.Current.WithTwoTables)
             {
-                List<C_FreeSpace> Temp = new();
-                List<C_FreeSpace> Temp2 = new();
+                List<C_FreeSpace> ToRemove = new();
+                List<C_FreeSpace> ToAdd = new();
                 foreach (var FreeSpace in ListOfFreeSpaces)
                 {
                     if (FreeSpace.Start < C_ClampSettings.Current.StartTable2 & FreeSpace.Finish > C_ClampSettings.Current.FinishTable1 - ListOfClamps[0].Width)
@@ -1029,7 +1029,7 @@ namespace MyCAM.Project
                             if (FreeSpace.Length < ListOfClamps[0].Width)
                             {
                                 FreeSpace.Delete();
-                                Temp.Add(FreeSpace);
+                                ToRemove.Add(FreeSpace);
                             }
                             else
                             {
@@ -1043,7 +1043,7 @@ namespace MyCAM.Project
                             if (FreeSpace.Length < ListOfClamps[0].Width)
                             {
                                 FreeSpace.Delete();
-                                Temp.Add(FreeSpace);
+                                ToRemove.Add(FreeSpace);
                             }
                             else
                             {
@@ -1053,22 +1053,22 @@ namespace MyCAM.Project
                         if (FreeSpace.Start > C_ClampSettings.Current.FinishTable1 & FreeSpace.Finish < C_ClampSettings.Current.StartTable2)
                         {
                             FreeSpace.Delete();
-                            Temp.Add(FreeSpace);
+                            ToRemove.Add(FreeSpace);
                         }
                         // A space that spans both tables is split: a clone covers table 2 and the
                         // original is trimmed to table 1; the clone is added after the loop
-                        // through Temp2.
+                        // through ToAdd.
                         if (FreeSpace.Start < C_ClampSettings.Current.FinishTable1 & FreeSpace.Finish > C_ClampSettings.Current.StartTable2)
                         {
                             var FreeSpace2 = FreeSpace.Clone(C_ClampSettings.Current.StartTable2, FreeSpace.Finish);
                             if (FreeSpace2.Length < ListOfClamps[0].Width)
                             {
                                 FreeSpace2.Delete();
-                                Temp.Add(FreeSpace2);
+                                ToRemove.Add(FreeSpace2);
                             }
                             else
                             {
-                                Temp2.Add(FreeSpace2);
+                                ToAdd.Add(FreeSpace2);
                             }
 
                             // Finish is the last place a clamp may start, so it is the table end
@@ -1078,7 +1078,7 @@ namespace MyCAM.Project
                             if (FreeSpace.Length < ListOfClamps[0].Width)
                             {
                                 FreeSpace.Delete();
-                                Temp.Add(FreeSpace);
+                                ToRemove.Add(FreeSpace);
                             }
                             else
                             {
@@ -1087,11 +1087,11 @@ namespace MyCAM.Project
                         }
                     }
                 }
-                foreach (var FreeSpace in Temp)
+                foreach (var FreeSpace in ToRemove)
                 {
                     ListOfFreeSpaces.Remove(FreeSpace);
                 }
-                ListOfFreeSpaces.AddRange(Temp2);
+                ListOfFreeSpaces.AddRange(ToAdd);
             }
         }
 

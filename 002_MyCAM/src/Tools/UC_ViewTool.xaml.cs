@@ -38,7 +38,7 @@ namespace MyCAM.Tools
 
             InitScene();
             InitViewport();
-            SizeChanged += UC_ViewAngle_SizeChanged;
+            SizeChanged += UC_ViewTool_SizeChanged;
             // Wait blocks until the scene update is done, so the view is complete on return.
             myScene.Update();
             myScene.Wait();
@@ -89,7 +89,7 @@ namespace MyCAM.Tools
         /// Keeps the view cube in the top-right corner, 2 px from the edges. Its side is a fifth of
         /// the smaller dimension, at least 150: a 1000x600 view gives a 150 cube from x 848 to 998.
         /// </summary>
-        private void UC_ViewAngle_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void UC_ViewTool_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             var move = 2;
             double width = e.NewSize.Width;

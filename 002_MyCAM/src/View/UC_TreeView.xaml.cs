@@ -413,13 +413,13 @@ public partial class UC_TreeView : UserControl
             // Preform Parameters
             foreach (Parameter Par in aPreform.ListOfParameters)
             {
-                TreeViewItem Image = new TreeViewItem();
+                TreeViewItem ParameterItem = new TreeViewItem();
                 // Parameter rows are tagged with their owning preform, so selecting or
                 // double-clicking a parameter acts on that preform.
-                Image.Tag = aPreform;
-                Image.Header = C_Program.TextWithImage(Par.DisplayName + ": " + C_Program.FormatNumber(Par.Value, 1, 2), C_Program.TypeOfImage.Measure);
-                CreatePreformMenu(Image);
-                item.Items.Add(Image);
+                ParameterItem.Tag = aPreform;
+                ParameterItem.Header = C_Program.TextWithImage(Par.DisplayName + ": " + C_Program.FormatNumber(Par.Value, 1, 2), C_Program.TypeOfImage.Measure);
+                CreatePreformMenu(ParameterItem);
+                item.Items.Add(ParameterItem);
             }
 
             // Only one level of children is shown. A child's own ListOfPreforms is not walked.
@@ -435,11 +435,11 @@ public partial class UC_TreeView : UserControl
                     // Child Parameters
                     foreach (Parameter Par in aChild.ListOfParameters)
                     {
-                        TreeViewItem Image = new TreeViewItem();
-                        Image.Tag = aChild;
-                        Image.Header = C_Program.TextWithImage(Par.DisplayName + ": " + C_Program.FormatNumber(Par.Value, 1, 2), C_Program.TypeOfImage.Measure);
-                        CreatePreformMenu(Image);
-                        child.Items.Add(Image);
+                        TreeViewItem ParameterItem = new TreeViewItem();
+                        ParameterItem.Tag = aChild;
+                        ParameterItem.Header = C_Program.TextWithImage(Par.DisplayName + ": " + C_Program.FormatNumber(Par.Value, 1, 2), C_Program.TypeOfImage.Measure);
+                        CreatePreformMenu(ParameterItem);
+                        child.Items.Add(ParameterItem);
                     }
                    // Within a group, its parameter rows come first, then its children.
                    item.Items.Add(child);

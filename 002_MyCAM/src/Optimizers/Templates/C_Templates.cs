@@ -92,9 +92,9 @@ namespace MyCAM.Optimizers.Templates
 				return false;
 			}
 		}
-		public static void Remove(XmlPreform group)
+		public static void Remove(XmlPreform template)
 		{
-			Templates.Remove(group);
+			Templates.Remove(template);
 			Save();
 		}
 
@@ -111,11 +111,11 @@ namespace MyCAM.Optimizers.Templates
 					C_Program.Refresh();
 					XmlDocument doc = new();
 					XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
-					XmlElement xmlname = doc.CreateElement("Templates");
-					doc.AppendChild(xmlname);
+					XmlElement root = doc.CreateElement("Templates");
+					doc.AppendChild(root);
 					// The declaration is inserted before the root so that it comes first in the
 					// file.
-					doc.InsertBefore(xmldecl, xmlname);
+					doc.InsertBefore(xmldecl, root);
 
 					foreach (XmlPreform temp in Templates)
 					{
@@ -153,7 +153,7 @@ namespace MyCAM.Optimizers.Templates
 							}
 						}
 
-						xmlname.AppendChild(preform);
+						root.AppendChild(preform);
 						#endregion
 					}
 
@@ -345,7 +345,7 @@ namespace MyCAM.Optimizers.Templates
 			Visibility = Visibility.Hidden;
 			InitScene();
 			InitViewport();
-			SizeChanged += UC_ViewAngle_SizeChanged;
+			SizeChanged += UC_Templates_SizeChanged;
 			myScene.Update();
 			myScene.Wait();
 		}
@@ -465,7 +465,7 @@ namespace MyCAM.Optimizers.Templates
 			Viewport.CameraPositionType = ModelPrs_CameraPositionType.Left;
 			Viewport.CameraProjectionType = ModelPrs_CameraProjectionType.Parallel;
 		}
-		private void UC_ViewAngle_SizeChanged(object sender, SizeChangedEventArgs e)
+		private void UC_Templates_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			const int aMargin = 2;
 			double width = e.NewSize.Width; double height = e.NewSize.Height;
