@@ -1323,30 +1323,30 @@ namespace MyCAM.Project
             {
                 if (Side == TypeOfSide.Left)
                 {
-                    return GetPositions1_2T();
+                    return GetPositionsLeft_2T();
                 }
                 if (Side == TypeOfSide.Right)
                 {
-                    return GetPositions2_2T();
+                    return GetPositionsRight_2T();
                 }
                 if (Side == TypeOfSide.Double)
                 {
-                    return GetPositions3_2T();
+                    return GetPositionsDouble_2T();
                 }
             }
             else
             {
                 if (Side == TypeOfSide.Left)
                 {
-                    return GetPositions1();
+                    return GetPositionsLeft();
                 }
                 if (Side == TypeOfSide.Right)
                 {
-                    return GetPositions2();
+                    return GetPositionsRight();
                 }
                 if (Side == TypeOfSide.Double)
                 {
-                    return GetPositions3();
+                    return GetPositionsDouble();
                 }
             }
             // Returns an empty list only for an unknown side.
@@ -1379,7 +1379,7 @@ namespace MyCAM.Project
         /// Get positions of the clamps
         /// </summary>
         /// <returns></returns>
-        private List<double> GetPositions1()
+        private List<double> GetPositionsLeft()
         {
             double min = 10;
             double ClampWidth = ListOfClamps[0].Width;
@@ -1475,7 +1475,7 @@ namespace MyCAM.Project
         /// Get positions of the clamps
         /// </summary>
         /// <returns></returns>
-        private List<double> GetPositions2()
+        private List<double> GetPositionsRight()
         {
             double min = 10;
             double ClampWidth = ListOfClamps[0].Width;
@@ -1563,7 +1563,7 @@ namespace MyCAM.Project
         /// Get positions of the clamps
         /// </summary>
         /// <returns></returns>
-        private List<double> GetPositions3()
+        private List<double> GetPositionsDouble()
         {
             double min = 10;
             double ClampWidth = ListOfClamps[0].Width;
@@ -1702,7 +1702,7 @@ namespace MyCAM.Project
         /// </summary>
         /// <param name="profilelength"></param>
         /// <returns></returns>
-        private double ClampsQuantity1_2T(double profilelength)
+        private double ClampsQuantityLeft_2T(double profilelength)
         {
             //1 Clamp every 600 mm aprox. + the minimum of clamps
             double QtyClamps = Math.Floor(profilelength / 600) + 2;
@@ -1754,7 +1754,7 @@ namespace MyCAM.Project
         /// </summary>
         /// <param name="profilelength"></param>
         /// <returns></returns>
-        private double ClampsQuantity2_2T(double profilelength)
+        private double ClampsQuantityRight_2T(double profilelength)
         {
             //1 Clamp every 600 mm aprox. + the minimum of clamps
             double QtyClamps = Math.Floor(profilelength / 600) + 2;
@@ -1801,7 +1801,7 @@ namespace MyCAM.Project
         /// Get positions of the clamps
         /// </summary>
         /// <returns></returns>
-        private List<double> GetPositions1_2T()
+        private List<double> GetPositionsLeft_2T()
         {
             double min = 10;
             double ClampWidth = ListOfClamps[0].Width;
@@ -1809,7 +1809,7 @@ namespace MyCAM.Project
 
             double Start = Profile.Location;
             double End = Profile.Location + Profile.Length;
-            double ClampsQty = ClampsQuantity1_2T(Profile.Length);
+            double ClampsQty = ClampsQuantityLeft_2T(Profile.Length);
 
             if (Start < C_ClampSettings.Current.OffsetClamps)
             {
@@ -1891,7 +1891,7 @@ namespace MyCAM.Project
         /// Get positions of the clamps
         /// </summary>
         /// <returns></returns>
-        private List<double> GetPositions2_2T()
+        private List<double> GetPositionsRight_2T()
         {
             double min = 10;
             double ClampWidth = ListOfClamps[0].Width;
@@ -1899,7 +1899,7 @@ namespace MyCAM.Project
 
             double Start = Profile.Location;
             double End = Profile.Location + Profile.Length;
-            double ClampsQty = ClampsQuantity2_2T(Profile.Length);
+            double ClampsQty = ClampsQuantityRight_2T(Profile.Length);
 
             if (Start < C_ClampSettings.Current.OffsetClamps)
             {
@@ -1973,7 +1973,7 @@ namespace MyCAM.Project
         /// Get positions of the clamps
         /// </summary>
         /// <returns></returns>
-        private List<double> GetPositions3_2T()
+        private List<double> GetPositionsDouble_2T()
         {
             double min = 10;
             double ClampWidth = ListOfClamps[0].Width;
