@@ -42,7 +42,7 @@ namespace MyCAM.MyCAD
         private void UC_Edition_Load(object? sender, EventArgs e)
         {
             double Width;
-            IntPtr HND0 = new IntPtr(0);
+            IntPtr HND0 = IntPtr.Zero;
             LcEvent = LcEventProc;
             // 105 and 103 are the codes LcEventProc routes to OnMouseMove and OnWndView.
             Lcad.EventSetProc(105, LcEvent, 0, HND0);
@@ -69,7 +69,7 @@ namespace MyCAM.MyCAD
         private void UC_Edition_Resize(object? sender, EventArgs e)
         {
             int height, top, left, width, height2;
-            IntPtr HND0 = new IntPtr(0);
+            IntPtr HND0 = IntPtr.Zero;
 
             height = Lcad.PropGetInt(HND0, 32);
             top = 0;
@@ -388,7 +388,7 @@ namespace MyCAM.MyCAD
         public static void OnLBDown(IntPtr hEvent)
         {
             IntPtr entity;
-            IntPtr HND0 = new IntPtr(0);
+            IntPtr HND0 = IntPtr.Zero;
             double x, y;
             int flags = Lcad.PropGetInt(hEvent, 12021);
             int keys = Lcad.PropGetInt(hEvent, 12022);
